@@ -2097,10 +2097,14 @@ namespace ValneFen.DAL.Data
                     }
                     
                     this.mstCmd.Parameters.AddWithValue("@Salary", salary);
-                    int retVal = this.mstCmd.ExecuteNonQuery();
-                    if (retVal > 0)
+                    if (this.mstCmd.ExecuteNonQuery() > 0)
                     {
-                        returnVal = retVal;
+                        this.mstCmd.CommandText = "SELECT last_insert_rowid() as LastPKID";
+                        object retVal = this.mstCmd.ExecuteScalar();
+                        if (retVal != null)
+                        {
+                            returnVal = System.Convert.ToInt16(retVal);
+                        }
                     }
                 }
             }
@@ -3275,7 +3279,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Parameters.AddWithValue("@ExpSource", expSource);
                 this.mstCmd.Parameters.AddWithValue("@ExpMessage", expMessage);
                 this.mstCmd.Parameters.AddWithValue("@Username", Username.Trim().ToUpper());
-                this.mstCmd.Parameters.AddWithValue("@ErrDt", DateTime.Now.ToString());
+                this.mstCmd.Parameters.AddWithValue("@ErrDt", DateTime.Now);
                 this.mstCmd.ExecuteNonQuery();
             }
             catch (Exception)
@@ -3283,6 +3287,8 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Parameters.Clear();
                 if (this.mstConn.State != ConnectionState.Closed)//close connection
                     this.mstConn.Close();
+                //no DB to write to: keep the error in the XML log
+                LogErrorInXML(exp, PageName, MethodName, Username, this.pathFile);
             }
             finally
             {                

@@ -15,8 +15,8 @@ namespace ValneFen.Tests
             string folder = Path.Combine(Path.GetTempPath(), "vf-xml-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             DBSQL objDB = new DBSQL(Path.Combine(folder, "none.sya"), folder);
-            objDB.LogErrorInXML(Thrown("first failure"), "SalesReg", "btnSave_Click", "clerk", folder);
-            objDB.LogErrorInXML(Thrown("second failure"), "PurchaseReg", "btnSave_Click", "clerk", folder);
+            objDB.LogErrorInXML(Shop.Thrown("first failure"), "SalesReg", "btnSave_Click", "clerk", folder);
+            objDB.LogErrorInXML(Shop.Thrown("second failure"), "PurchaseReg", "btnSave_Click", "clerk", folder);
 
             DataTable errors = objDB.getErrorLogFromXML();
 
@@ -24,12 +24,6 @@ namespace ValneFen.Tests
             Assert.Equal("first failure", errors.Rows[0]["ExpMsg"]);
             Assert.Equal("PURCHASEREG", errors.Rows[1]["PageName"]);
             Assert.Equal("2", errors.Rows[1]["RecID"]);
-        }
-
-        private static Exception Thrown(string message)
-        {
-            try { throw new InvalidOperationException(message); }
-            catch (Exception ex) { return ex; }
         }
     }
 }

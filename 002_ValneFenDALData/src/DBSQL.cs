@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Globalization;
 using System.Reflection;
 using Microsoft.Data.Sqlite;
 
@@ -1541,7 +1542,7 @@ namespace ValneFen.DAL.Data
                 if (BatchPKID == "") {
                     this.mstCmd.Parameters.AddWithValue("@Pcode", Pcode.Trim().ToUpper());
                     this.mstCmd.Parameters.AddWithValue("@BatchNo", BatchNo.ToUpper().Trim());
-                    this.mstCmd.Parameters.AddWithValue("@Expiry", Expiry ?? "");
+                    this.mstCmd.Parameters.AddWithValue("@Expiry", Convert.ToDateTime(Expiry));
                     AddOrUpdateBatch("INSERT INTO Mst_BatchMaster (PCode, BatchNo, Qty, ExpDt) VALUES (@Pcode,@BatchNo," + Quantity.ToString().Trim() + ",@Expiry);");
                 } else
                 {
@@ -2417,7 +2418,7 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr[0].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr[1].ToString().Trim());
-                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", Convert.ToDateTime(dr[2].ToString().Trim()));
+                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", DateTime.ParseExact(dr[2].ToString().Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture));
                             this.mstCmd.Parameters.AddWithValue("@Bill", System.Convert.ToInt32(dr[3].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Qty", qty);
                             this.mstCmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(dr[5].ToString().Trim()));
@@ -2500,11 +2501,11 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr[0].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr[1].ToString().Trim());
-                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", Convert.ToDateTime(dr[2].ToString().Trim()));
+                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", DateTime.ParseExact(dr[2].ToString().Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture));
                             this.mstCmd.Parameters.AddWithValue("@Bill", System.Convert.ToInt32(dr[3].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Qty", System.Convert.ToInt32(dr[4].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(dr[5].ToString().Trim()));
-                            this.mstCmd.Parameters.AddWithValue("@Disc", System.Convert.ToInt32(dr[6].ToString().Trim()));
+                            this.mstCmd.Parameters.AddWithValue("@Disc", Convert.ToDecimal(dr[6].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@NetRate", Convert.ToDecimal(dr[7].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Amount", Convert.ToDecimal(dr[8].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Status", dr[9].ToString().Trim().ToUpper());
@@ -2588,10 +2589,10 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr["Product"].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr["Batch"].ToString().Trim());
-                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", Convert.ToDateTime(dr["Expiry"].ToString().Trim()));
+                            this.mstCmd.Parameters.AddWithValue("@ExpiryDt", DateTime.ParseExact(dr["Expiry"].ToString().Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture));
                             this.mstCmd.Parameters.AddWithValue("@Qty", qt1);
                             this.mstCmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(dr["Rate"].ToString().Trim()));
-                            this.mstCmd.Parameters.AddWithValue("@Disc", Convert.ToInt32(dr["Disc"].ToString().Trim()));
+                            this.mstCmd.Parameters.AddWithValue("@Disc", Convert.ToDecimal(dr["Disc"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@NetRate", Convert.ToDecimal(dr["NetRate"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Amount", Decimal.Negate(am));
                             this.mstCmd.Parameters.AddWithValue("@StateGST", Convert.ToDecimal(dr["StateGST"].ToString().Trim()));

@@ -91,6 +91,9 @@ namespace ValriTia
             
             // App settings
             Application.Current.Properties["RewardPct"] = "5";  // Loyalty reward percentage
+
+            // The core build of PDFsharp uses the Windows fonts of the bill and the letters only when told to
+            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
         }
 
         public App()

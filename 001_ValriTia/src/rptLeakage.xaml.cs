@@ -7,7 +7,6 @@
  * the window loads, since both the grid and the PDF rows are filtered on it. Errors are logged
  * through objDB with the logged-on user and shown as a generic message.
  */
-using ValriTia.Utilities;
 using ValneFen.DAL.Data;
 using MigraDoc.DocumentObjectModel;
 using MigraDoc.DocumentObjectModel.Shapes;

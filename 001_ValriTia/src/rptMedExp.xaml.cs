@@ -5,7 +5,6 @@
  * was loaded last, in memory only. Submit therefore shows every distributor again until the combo
  * selection changes.
  */
-using ValriTia.Utilities;
 using ValneFen.DAL.Data;
 using System;
 using System.Data;

@@ -127,7 +127,7 @@ namespace ValriTia
                 var objTab = objDB.getExpiringMeds(30);
                 if(objTab.Rows.Count > 0)
                 {
-                    lblNotify.Text = "Warning: " + objTab.Rows.Count.ToString() + " medicine(s) expired/expiring in next 3 days.";
+                    lblNotify.Text = "Warning: " + objTab.Rows.Count.ToString() + " medicine(s) expired/expiring in next 30 days.";
                     lblNotify.Foreground = System.Windows.Media.Brushes.Red;
                 }
             }
@@ -557,7 +557,7 @@ namespace ValriTia
         /// </summary>
         private void MenuItem_Click_LicenseNoAdmin(object sender, RoutedEventArgs e)
         {
-            string key = "LICENSE_DECRYPTION_KEY_PLACEHOLDER";
+            string key = "CUSTOMER_KEY_PLACEHOLDER_32CHARS";
 
             try
             {
@@ -611,7 +611,7 @@ namespace ValriTia
         /// </summary>
         private void MenuItem_Click_License(object sender, RoutedEventArgs e)
         {
-            string key = "LICENSE_DECRYPTION_KEY_PLACEHOLDER";
+            string key = "CUSTOMER_KEY_PLACEHOLDER_32CHARS";
 
             try
             {

@@ -92,13 +92,10 @@ namespace ValriTia
         {
             try
             {
-                // Expects the picker text to be three dash-separated parts in day-month-year
-                // order. With fewer parts, the index below throws and the catch shows the message.
-                string[] dts1 = txtStartDt.Text.Trim().Split('-');
-                string[] dts2 = txtEndDt.Text.Trim().Split('-');
-                // Microsoft DateColumn displays DD-MM-YYYY normally and the output will be as YYYY-MM-DD.
-                string strDate1 = dts1[2] + "-" + dts1[1] + "-" + dts1[0];
-                string strDate2 = dts2[2] + "-" + dts2[1] + "-" + dts2[0];
+                // The picked dates go to the query as yyyy-MM-dd, whatever the display format. With a
+                // date not picked, Value throws and the catch shows the message.
+                string strDate1 = txtStartDt.SelectedDate.Value.ToString("yyyy-MM-dd");
+                string strDate2 = txtEndDt.SelectedDate.Value.ToString("yyyy-MM-dd");
 
                 // sales figures containing tax amount as well
                 DataTable dtSales = objDB.getMonthwiseSales(strDate1, strDate2);

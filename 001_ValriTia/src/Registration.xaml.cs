@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -398,7 +399,7 @@ namespace ValriTia
 
                 if (RegDate.Trim().Length > 0)
                 {
-                    dt = DateTime.ParseExact(RegDate, "dd/MM/yyyy", null);
+                    dt = DateTime.ParseExact(RegDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -549,7 +550,7 @@ namespace ValriTia
                                 DateTime dt;
                                 if (LocalDate.Trim().Length > 0)
                                 {
-                                    dt = DateTime.ParseExact(LocalDate, "dd/MM/yyyy", null);
+                                    dt = DateTime.ParseExact(LocalDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
@@ -598,7 +599,7 @@ namespace ValriTia
                                 DateTime dt;
                                 if (LocalDate.Trim().Length > 0)
                                 {
-                                    dt = DateTime.ParseExact(LocalDate, "dd/MM/yyyy", null);
+                                    dt = DateTime.ParseExact(LocalDate, "dd-MM-yyyy", CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {

@@ -499,7 +499,7 @@ namespace ValriTia
                     // placeholder arrays pass 0 tax, so blank lines start at 0.
                     totalRate = (taxAmt) * Convert.ToInt32(rowDetails[4]);
                     listInfo["TotalTax"] = totalRate;
-                    listInfo["Packing"] = rowDetails[14];
+                    listInfo["Packing"] = rowDetails[16];
                     // The last array slot becomes the line number shown on the delete button.
                     listInfo["PKID"] = Convert.ToInt16(rowDetails[17]);
                     BillingInfo.Rows.Add(listInfo);
@@ -858,8 +858,7 @@ namespace ValriTia
 
         /// <summary>
         /// Saves the bill, then on success offers a fresh bill through btnNew_Click. InvoiceSaved
-        /// is set only by saveInvoice and is cleared neither here nor in btnNew_Click, so after one
-        /// successful save it stays true for later bills in this window.
+        /// is set by saveInvoice and cleared by btnNew_Click, so it holds for the bill on screen.
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
@@ -919,9 +918,8 @@ namespace ValriTia
         }
 
         /// <summary>
-        /// Prints a saved bill, first saving it when its number is not found in the database, as
-        /// happens for a new bill after an earlier save because InvoiceSaved stays true. An unsaved
-        /// bill is validated, saved and printed.
+        /// Prints a saved bill, first saving it when its number is not found in the database. An
+        /// unsaved bill is validated, saved and printed.
         /// </summary>
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
@@ -993,8 +991,8 @@ namespace ValriTia
 
         /// <summary>
         /// Resets the window for the next bill: one blank FIRST line, cleared patient and doctor,
-        /// hidden detail boxes and a new invoice number. The tax label, the discount box, the sale
-        /// and payment types and InvoiceSaved keep their current values.
+        /// hidden detail boxes, a new invoice number and InvoiceSaved cleared. The tax label, the
+        /// discount box and the sale and payment types keep their current values.
         /// </summary>
         private void btnNew_Click(object sender, RoutedEventArgs e)
         {
@@ -1029,6 +1027,7 @@ namespace ValriTia
                 // with a total quantity of 0.
                 lblTotalAmt.Content = "";
                 lblTotalQty.Content = "";
+                InvoiceSaved = false;
             }
             catch (Exception excp)
             {

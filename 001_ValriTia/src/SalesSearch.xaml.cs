@@ -165,10 +165,9 @@ namespace ValriTia
                 if (txtBillNo.Text.Trim().Length > 0 || (txtStartDt.Text.Trim().Length > 0 && txtEndDt.Text.Trim().Length > 0))
                 {
                     string billNo    = txtBillNo.Text.Trim();
-                    // The dates are passed as the DatePicker's displayed Short-format text and are
-                    // not converted to the yyyy-MM-dd form used on load.
-                    string startDate = txtStartDt.Text.Trim();
-                    string endDate   = txtEndDt.Text.Trim();
+                    // The picked dates are passed in the yyyy-MM-dd form used on load.
+                    string startDate = txtStartDt.SelectedDate?.ToString("yyyy-MM-dd") ?? "";
+                    string endDate   = txtEndDt.SelectedDate?.ToString("yyyy-MM-dd") ?? "";
                     // Fetch the data by called DB method
                     dtSearch = objDB.getDSRbyBillandDates(billNo, startDate, endDate, isRet);
                     if (dtSearch.Rows.Count > 0)

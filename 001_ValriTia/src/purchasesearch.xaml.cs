@@ -94,8 +94,9 @@ public partial class PurchaseSearch : Window
             if ((txtBatchNo.Text.Trim().Length > 0) || (txtStartDt.Text.Trim().Length > 0 && txtEndDt.Text.Trim().Length > 0))
             {
                 string strBatchNo = txtBatchNo.Text.Trim();
-                string startDt = txtStartDt.Text.Trim();
-                string endDt = txtEndDt.Text.Trim();
+                // The picked dates go to the query as yyyy-MM-dd, the form PurchaseDt is stored in.
+                string startDt = txtStartDt.SelectedDate?.ToString("yyyy-MM-dd") ?? "";
+                string endDt = txtEndDt.SelectedDate?.ToString("yyyy-MM-dd") ?? "";
 
                 dt = objDB.getSRPurchasebyBatchandDates(strBatchNo, startDt, endDt);
                 if (dt.Rows.Count > 0)

@@ -42,7 +42,7 @@ namespace ValneFen.Tests
             Assert.Equal("CITY PHARMACY", info["BusName"]);
             Assert.Equal("shop@city.in", info["BusEmail"]);
             Assert.Equal(91L, info["BusAcctD"]);
-            Assert.Equal(DateTime.Today.ToString("dd-MM-yyyy"), db.getTodayFromSQL());
+            Assert.Equal(DateTime.UtcNow.ToString("dd-MM-yyyy"), db.getTodayFromSQL());
         }
 
         //job 28: admCustomers adds, updates and deletes customers; admPoints shows earned and redeemed points

@@ -97,16 +97,15 @@ namespace ValriTia
                 cmbProducts.Visibility = Visibility.Hidden;
                 stkMain.Visibility = Visibility.Hidden;
 
-                // Eleven columns in the order fillProductDetails fills them. The two GST
-                // percentage columns are typed int, while the others hold strings, an int quantity
-                // or decimal amounts.
+                // Eleven columns in the order fillProductDetails fills them: strings, an int
+                // quantity and decimal amounts and GST percentages.
                 PurchaseDetail.Columns.Add("ProductName", typeof(string));
                 PurchaseDetail.Columns.Add("BatchNo", typeof(string));
                 PurchaseDetail.Columns.Add("Qty", typeof(int));
                 PurchaseDetail.Columns.Add("MRP", typeof(decimal));
                 PurchaseDetail.Columns.Add("DiscountAmt", typeof(decimal));
-                PurchaseDetail.Columns.Add("StateGstP", typeof(int));
-                PurchaseDetail.Columns.Add("CenterGstP", typeof(int));
+                PurchaseDetail.Columns.Add("StateGstP", typeof(decimal));
+                PurchaseDetail.Columns.Add("CenterGstP", typeof(decimal));
                 PurchaseDetail.Columns.Add("TaxAmount", typeof(decimal));
                 PurchaseDetail.Columns.Add("NetRate", typeof(decimal));
                 PurchaseDetail.Columns.Add("TotalAmt", typeof(decimal));

@@ -2138,9 +2138,8 @@ namespace ValriTia
                     if (CustID != "0" && CustID.Length > 0)
                     {
                         int CustPoints = objDB.getCustRewardPoints(Convert.ToInt16(CustID));
-                        // Points till date add this bill's points to the stored balance read
-                        // through objDB.
-                        int PointsInHand = PointsToAdd + CustPoints;
+                        // saveInvoice has already added this bill's points to the stored balance.
+                        int PointsInHand = CustPoints;
 
                         MigraDoc.DocumentObjectModel.Tables.Row itemrowR = itemtable.AddRow();
                         itemrowR.Cells[0].AddParagraph("Points earned in this bill : " + PointsToAdd.ToString());
@@ -2274,7 +2273,7 @@ namespace ValriTia
                     if (CustID != "0" && CustID.Length > 0)
                     {
                         int CustPoints = objDB.getCustRewardPoints(Convert.ToInt16(CustID));
-                        int PointsInHand = PointsToAdd + CustPoints;
+                        int PointsInHand = CustPoints;
 
                         MigraDoc.DocumentObjectModel.Tables.Row itemrowR = itemtable.AddRow();
                         itemrowR.Cells[0].AddParagraph("Points earned in this bill : " + PointsToAdd.ToString());

@@ -637,11 +637,11 @@ namespace ValneFen.DAL.Data
                 }
                 else if (BatchNo.Trim().Length > 0 && startDate.Trim().Length > 0 && endDate.Trim().Length > 0)
                 {
-                    tableQuery = "SELECT BatchNo, Qty, MRP, DiscountAmt,StateGstP as StateGST, CenterGstP as CenterGST, NetRate, TaxAmt,TotalAmt,strftime(\"%d-%m-%Y\", ExpDate), strftime(\"%d-%m-%Y\", PurchaseDt) as PurchaseDt, ifNull((select dName from Mst_Distributers where PKID = DistID),'') as DistName, LoginUser, ifNull(PONum,'') PONum FROM Purchases WHERE PurchaseDt >= @startDate AND PurchaseDt <= @endDate AND upper(BatchNo) LIKE upper(@BatchNo || '%');";
+                    tableQuery = "SELECT BatchNo, Qty, MRP, DiscountAmt,StateGstP as StateGST, CenterGstP as CenterGST, NetRate, TaxAmt,TotalAmt,strftime(\"%d-%m-%Y\", ExpDate) as ExpDate, strftime(\"%d-%m-%Y\", PurchaseDt) as PurchaseDt, ifNull((select dName from Mst_Distributers where PKID = DistID),'') as DistName, LoginUser, ifNull(PONum,'') PONum FROM Purchases WHERE PurchaseDt >= @startDate AND PurchaseDt <= @endDate AND upper(BatchNo) LIKE upper(@BatchNo || '%');";
                 }
                 else
                 {
-                    tableQuery = "SELECT BatchNo, Qty, MRP, DiscountAmt,StateGstP as StateGST, CenterGstP as CenterGST, NetRate, TaxAmt,TotalAmt,strftime(\"%d-%m-%Y\", ExpDate), strftime(\"%d-%m-%Y\", PurchaseDt) as PurchaseDt, ifNull((select dName from Mst_Distributers where PKID = DistID),'') as DistName, LoginUser, ifNull(PONum,'') PONum FROM Purchases WHERE PurchaseDt >= @startDate AND PurchaseDt <= @endDate;";
+                    tableQuery = "SELECT BatchNo, Qty, MRP, DiscountAmt,StateGstP as StateGST, CenterGstP as CenterGST, NetRate, TaxAmt,TotalAmt,strftime(\"%d-%m-%Y\", ExpDate) as ExpDate, strftime(\"%d-%m-%Y\", PurchaseDt) as PurchaseDt, ifNull((select dName from Mst_Distributers where PKID = DistID),'') as DistName, LoginUser, ifNull(PONum,'') PONum FROM Purchases WHERE PurchaseDt >= @startDate AND PurchaseDt <= @endDate;";
                 }
                 retDT = getTable(tableQuery, "getSRPurchasebyBatchandDates");
             }
@@ -1020,7 +1020,7 @@ namespace ValneFen.DAL.Data
             DataTable retDT = new DataTable();
             try
             {
-                string tableQuery = "select a.pname as Product,b.BatchNo,b.qty as Quantity, \r\n\tcase \r\n\t\twhen b.Qty < 1 then 'N'\r\n\t\telse 'Y'\r\n\tend QtyExists,\r\n\ta.mrp as mrp, strftime(\"%d-%m-%Y\", b.ExpDt) as Expiry, (julianday('now')-julianday(b.ExpDt)) as DaysLeft,a.packing as Packing,a.HSN as HSN,a.company as company from Mst_ProdMaster a, Mst_BatchMaster b\twhere a.pcode=b.PCode ;";
+                string tableQuery = "select a.pname as Product,b.BatchNo,b.qty as Quantity, \r\n\tcase \r\n\t\twhen b.Qty < 1 then 'N'\r\n\t\telse 'Y'\r\n\tend QtyExists,\r\n\ta.mrp as mrp, strftime(\"%d-%m-%Y\", b.ExpDt) as Expiry, round(julianday(b.ExpDt)-julianday('now'),0) as DaysLeft,a.packing as Packing,a.HSN as HSN,a.company as company from Mst_ProdMaster a, Mst_BatchMaster b\twhere a.pcode=b.PCode ;";
                 retDT = getTable(tableQuery, "getInventoryMeds");
             }
             catch (Exception ex)

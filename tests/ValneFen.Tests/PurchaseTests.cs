@@ -70,8 +70,8 @@ namespace ValneFen.Tests
 
             Assert.Equal(2, db.getSRPurchasebyDist(distId).Rows.Count);
             Assert.Equal("MEDI SUPPLY", db.getSRPurchasebyBatchandDates("c", "", "").Rows.Cast<DataRow>().Single()["DistName"]);
-            Assert.Single(db.getSRPurchasebyBatchandDates("A", start, end).Rows);
-            Assert.Equal(2, db.getSRPurchasebyBatchandDates("", start, end).Rows.Count);
+            Assert.Equal(DateTime.Today.AddDays(100).ToString("dd-MM-yyyy"), db.getSRPurchasebyBatchandDates("A", start, end).Rows.Cast<DataRow>().Single()["ExpDate"]);
+            Assert.Equal(2, db.getSRPurchasebyBatchandDates("", start, end).Select("ExpDate = '" + DateTime.Today.AddDays(100).ToString("dd-MM-yyyy") + "'").Length);
             Assert.Equal(0, db.getSRPurchasebyBatchandDates("", start, DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")).Rows.Count);
 
             DataTable history = db.getPurchaseHistory("ADMIN");
@@ -105,6 +105,7 @@ namespace ValneFen.Tests
             DataRow stock = db.getInventoryMeds().Rows.Cast<DataRow>().Single();
             Assert.Equal(10L, stock["Quantity"]);
             Assert.Equal(DateTime.Today.AddDays(100).ToString("dd-MM-yyyy"), stock["Expiry"]);
+            Assert.InRange((double)stock["DaysLeft"], 99, 100);
         }
 
         //job 21: rptCustDues lists customers who owe, largest first

@@ -12,8 +12,7 @@ app.MapGet("/api/tpc/checkUpdates", (string currentVer) =>
     string newer = "";
     foreach (string line in File.ReadAllLines(Path.Combine(folder, "releases.txt")))
     {
-        string[] release = line.Split('#');
-        if (release.Length == 2 && Version.Parse(release[0]) > current)
+        if (Version.Parse(line.Split('#')[0]) > current)
         {
             newer = newer + line.Trim() + "$";
         }

@@ -11,7 +11,7 @@ namespace ValneFen.DAL.Data
     {
         //connection string to the SQLite db
         private string connSQL = "";
-        //string for passing encrypted pass-phrase or salt or key
+        //key of the passwords that older databases hold encrypted: a sign-in still matches them and stores the password's hash in their place
         private string MstEncpKey = "REPLACE_WITH_32_CHAR_SECRET_KEY!";
         private string pathFile = "";
         //SQLite command and connection - general purpose
@@ -65,10 +65,11 @@ namespace ValneFen.DAL.Data
             try
             {
                 string encryptedTxt = AppSec.EncryptString(MstEncpKey, Password.Trim());
-                //update last login
+                string hashedTxt = AppSec.HashPassword(Username, Password.Trim());
+                //update last login of the signed-in user, and store the hash of a password still held encrypted
                 string tableQuery = "Begin TRANSACTION;" +
-                    "\n Select UserName, CreateDt as CreationDate, LastLogin as LastLogin, UserRole from Mst_AppUsers WHERE Upper(UserName) = Upper(@UserName) AND UserPwd = @UserPwd AND UserStatus='A';" +
-                    "\nUPDATE OR ROLLBACK Mst_AppUsers SET LastLogin = datetime('now','localtime') where Upper(UserName) = Upper(@UserName); " +
+                    "\n Select UserName, CreateDt as CreationDate, LastLogin as LastLogin, UserRole from Mst_AppUsers WHERE Upper(UserName) = Upper(@UserName) AND UserPwd IN (@UserHash, @UserPwd) AND UserStatus='A';" +
+                    "\nUPDATE OR ROLLBACK Mst_AppUsers SET LastLogin = datetime('now','localtime'), UserPwd = @UserHash where Upper(UserName) = Upper(@UserName) AND UserPwd IN (@UserHash, @UserPwd) AND UserStatus='A'; " +
                     "\n COMMIT;";
                 //open connection to File system db
                 this.mstConn.ConnectionString = connSQL;
@@ -82,6 +83,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.CommandText = tableQuery;
                 this.mstCmd.Parameters.AddWithValue("@UserName", Username.Trim().ToUpper());
                 this.mstCmd.Parameters.AddWithValue("@UserPwd", encryptedTxt.Trim());
+                this.mstCmd.Parameters.AddWithValue("@UserHash", hashedTxt);
 
                 using (SqliteDataReader dataReader = this.mstCmd.ExecuteReader())
                 {
@@ -134,7 +136,7 @@ namespace ValneFen.DAL.Data
             DataTable retDT = new DataTable();
             try
             {
-                string tableQuery = "select PKID, Phone, CustName, ifNull(custAddr,'') custName, PastDues from Mst_CustMaster;";
+                string tableQuery = "select PKID, Phone, CustName, ifNull(custAddr,'') custAddr, PastDues from Mst_CustMaster;";
                 retDT = getTable(tableQuery, "getCustMaster");
             }
             catch (Exception ex)
@@ -1194,7 +1196,7 @@ namespace ValneFen.DAL.Data
                 object retVal = this.mstCmd.ExecuteScalar();
                 if (retVal != null)
                 {
-                    RedeemPoints = Convert.ToInt16(retVal);
+                    RedeemPoints = Convert.ToInt32(retVal);
                 }
             }
             catch (Exception ex)
@@ -1533,7 +1535,7 @@ namespace ValneFen.DAL.Data
             {
                 if (NewProduct == "Y")
                 {
-                    Pcode = AddNewProduct(ProductName, Packing, HSN, CompanyName, stateGP, centerGP, NetRate, Convert.ToInt16(ReorderQty), LoginUser);
+                    Pcode = AddNewProduct(ProductName, Packing, HSN, CompanyName, stateGP, centerGP, MRP, Convert.ToInt16(ReorderQty), LoginUser);
                 }
                 //create batch or update batch - quantity
                 this.mstCmd.Parameters.AddWithValue("@Pcode", Pcode.Trim().ToUpper());
@@ -1620,7 +1622,7 @@ namespace ValneFen.DAL.Data
                     object retVal = this.mstCmd.ExecuteScalar();
                     if (retVal != null)
                     {
-                        returnVal = System.Convert.ToInt16(retVal);
+                        returnVal = System.Convert.ToInt32(retVal);
                     }
                 }
             }
@@ -1732,7 +1734,7 @@ namespace ValneFen.DAL.Data
             {
                 this.mstCmd.Parameters.AddWithValue("@UName", UName.ToUpper().Trim());
                 if (getValue("SELECT UserName FROM Mst_AppUsers WHERE upper(UserName)  = @UName;", "addUserToApp").Length == 0) { 
-                    var encryptedTxt = AppSec.EncryptString(MstEncpKey, UPwd);
+                    var hashedTxt = AppSec.HashPassword(UName, UPwd.Trim());
                     SQLQ = "insert into Mst_AppUsers (userName, UserPwd, UserRole, UserStatus) Values (@UName,@UPwd, @URole, 'A');";
                     this.mstConn.ConnectionString = connSQL;
                     //open connection if not open
@@ -1744,7 +1746,7 @@ namespace ValneFen.DAL.Data
                     this.mstCmd.CommandType = CommandType.Text;
                     this.mstCmd.CommandText = SQLQ;
                     this.mstCmd.Parameters.AddWithValue("@UName", UName.ToUpper().Trim());
-                    this.mstCmd.Parameters.AddWithValue("@UPwd", encryptedTxt.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@UPwd", hashedTxt);
                     this.mstCmd.Parameters.AddWithValue("@URole", URole.ToUpper().Trim());
                     if (this.mstCmd.ExecuteNonQuery() > 0)
                     {
@@ -1809,7 +1811,7 @@ namespace ValneFen.DAL.Data
             bool returnVal = false;
             try
             {
-                var encryptedTxt = AppSec.EncryptString(MstEncpKey, Pwd);
+                var hashedTxt = AppSec.HashPassword(UName, Pwd.Trim());
                 this.mstConn.ConnectionString = connSQL;
                 //open connection if not open
                 if (this.mstConn.State != ConnectionState.Open)
@@ -1819,7 +1821,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Connection = this.mstConn;
                 this.mstCmd.CommandType = CommandType.Text;
                 this.mstCmd.CommandText = "UPDATE Mst_AppUsers SET UserPwd = @UPwd WHERE upper(UserName)  = @UName;";
-                this.mstCmd.Parameters.AddWithValue("@UPwd", encryptedTxt.Trim());
+                this.mstCmd.Parameters.AddWithValue("@UPwd", hashedTxt);
                 this.mstCmd.Parameters.AddWithValue("@UName", UName.Trim().ToUpper());
                 this.mstCmd.ExecuteNonQuery();
                 returnVal = true;
@@ -1996,7 +1998,7 @@ namespace ValneFen.DAL.Data
                         object retVal = this.mstCmd.ExecuteScalar();
                         if (retVal != null)
                         {
-                            returnVal = System.Convert.ToInt16(retVal);
+                            returnVal = System.Convert.ToInt32(retVal);
                         }
                     }
                 }
@@ -2044,7 +2046,7 @@ namespace ValneFen.DAL.Data
                         object retVal = this.mstCmd.ExecuteScalar();
                         if (retVal != null)
                         {
-                            returnVal = System.Convert.ToInt16(retVal);
+                            returnVal = System.Convert.ToInt32(retVal);
                         }
                     }
                 }
@@ -2104,7 +2106,7 @@ namespace ValneFen.DAL.Data
                         object retVal = this.mstCmd.ExecuteScalar();
                         if (retVal != null)
                         {
-                            returnVal = System.Convert.ToInt16(retVal);
+                            returnVal = System.Convert.ToInt32(retVal);
                         }
                     }
                 }
@@ -2205,7 +2207,7 @@ namespace ValneFen.DAL.Data
                         object retVal = this.mstCmd.ExecuteScalar();
                         if (retVal != null)
                         {
-                            returnVal = System.Convert.ToInt16(retVal);
+                            returnVal = System.Convert.ToInt32(retVal);
                         }
                     }
                 }
@@ -2255,7 +2257,7 @@ namespace ValneFen.DAL.Data
                         object retVal = this.mstCmd.ExecuteScalar();
                         if (retVal != null)
                         {
-                            returnVal = System.Convert.ToInt16(retVal);
+                            returnVal = System.Convert.ToInt32(retVal);
                         }
                     }
                 }
@@ -2381,8 +2383,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.CommandText = "Begin TRANSACTION;"+
                     "\r\n\tINSERT OR ROLLBACK INTO Sales (BillNo,CustID,DoctorID,TotalItems,TotalTax,TotalAmt,SaleType,PayType,SalesPerson,TransType) values (@BillNo, @CustID, @DocID, @TotItems, @TaxAmt, @TotalAmt,@SaleT,@PayT,@SalesGuy,'S');" +
                     "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);" +
-                    "\r\n\tUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';" +
-                    "\r\nCOMMIT;";
+                    "\r\n\tUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';";
                 this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                 this.mstCmd.Parameters.AddWithValue("@CustID", System.Convert.ToInt32(CustID.Trim()));
                 this.mstCmd.Parameters.AddWithValue("@DocID", System.Convert.ToInt32(DocID.Trim()));
@@ -2410,11 +2411,9 @@ namespace ValneFen.DAL.Data
                             decimal tt6 = Convert.ToDecimal(dr[15].ToString().Trim()); //total tax
 
                             this.mstCmd.CommandType = CommandType.Text;
-                            this.mstCmd.CommandText = "Begin TRANSACTION;" +
-                                "\r\n\tINSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType, TaxAmt,TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'S',@TaxAmt,@TotalTax);" +
+                            this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType, TaxAmt,TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'S',@TaxAmt,@TotalTax);" +
                                 "\r\n\tUpdate OR ROLLBACK Mst_BatchMaster set qty = qty - @Qty WHERE PKID = @BatchPKID;" +
-                                "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);" +
-                                "\r\nCOMMIT;";
+                                "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);";
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr[0].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr[1].ToString().Trim());
@@ -2438,12 +2437,20 @@ namespace ValneFen.DAL.Data
                         }
                     }
                 }
+                //the header and its lines are saved together, or none of them
+                this.mstCmd.CommandText = "COMMIT;";
+                this.mstCmd.ExecuteNonQuery();
                 returnVal = true;
             }
             catch (Exception ex)
             {
                 returnVal = false; //just in case
                 this.mstCmd.Parameters.Clear();
+                if (this.mstConn.State == ConnectionState.Open && SQLitePCL.raw.sqlite3_get_autocommit(this.mstConn.Handle) == 0)//roll back the header and the lines saved so far
+                {
+                    this.mstCmd.CommandText = "ROLLBACK;";
+                    this.mstCmd.ExecuteNonQuery();
+                }
                 if (this.mstConn.State != ConnectionState.Closed)//close connection
                     this.mstConn.Close();
                 LogError(ex, this.GetType().Name, MethodBase.GetCurrentMethod().Name, "System CaMedica");
@@ -2473,8 +2480,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.CommandText = "Begin TRANSACTION;"+
                     "\r\nINSERT OR ROLLBACK INTO DraftsHeader(InvoiceNo, CustPhone, CustID, DoctorID, TotalItems, Status) values (@BillNo, @Phone, @CustID, @DocID, @TotItems, @BillStatus);" +
                     "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);\t" +
-                    "\r\nUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';" +
-                    "\r\nCOMMIT;";
+                    "\r\nUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';";
                 this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                 this.mstCmd.Parameters.AddWithValue("@Phone", PhoneNo.Trim());
                 this.mstCmd.Parameters.AddWithValue("@CustID", System.Convert.ToInt32(CustID.Trim()));
@@ -2494,10 +2500,8 @@ namespace ValneFen.DAL.Data
                         {
                             string delTransDesc = "Draft " + BillNo.Trim() + " added with details: \nProduct: " + dr[0].ToString().Trim() + ", Batch: " + dr[1].ToString().Trim() + ", Expiry date: " + dr[2].ToString().Trim() + ", Quantity: " + dr[4].ToString().Trim() + ", Amount: " + dr[8].ToString().Trim();
                             this.mstCmd.CommandType = CommandType.Text;
-                            this.mstCmd.CommandText = "Begin TRANSACTION;" +
-                                "\r\n\tINSERT OR ROLLBACK INTO DraftsDetail (BillNo, Product,BatchNo,ExpiryD,Bill,Qty,Rate,Disc,NetRate,Amt, Status, StateGST, CenterGST,BatchID, H1drug, TaxAmt, TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @Status, @StateGST, @CenterGST, @BatchPKID, @H1Drug, @TaxAmt, @TotalTax);\t" +
-                                "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);" +
-                                "\r\nCOMMIT;";
+                            this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO DraftsDetail (BillNo, Product,BatchNo,ExpiryD,Bill,Qty,Rate,Disc,NetRate,Amt, Status, StateGST, CenterGST,BatchID, H1drug, TaxAmt, TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @Status, @StateGST, @CenterGST, @BatchPKID, @H1Drug, @TaxAmt, @TotalTax);\t" +
+                                "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);";
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr[0].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr[1].ToString().Trim());
@@ -2523,12 +2527,20 @@ namespace ValneFen.DAL.Data
                         }
                     }
                 }
+                //the header and its lines are saved together, or none of them
+                this.mstCmd.CommandText = "COMMIT;";
+                this.mstCmd.ExecuteNonQuery();
                 returnVal = true;
             }
             catch (Exception ex)
             {
                 returnVal = false; //just in case
                 this.mstCmd.Parameters.Clear();
+                if (this.mstConn.State == ConnectionState.Open && SQLitePCL.raw.sqlite3_get_autocommit(this.mstConn.Handle) == 0)//roll back the header and the lines saved so far
+                {
+                    this.mstCmd.CommandText = "ROLLBACK;";
+                    this.mstCmd.ExecuteNonQuery();
+                }
                 if (this.mstConn.State != ConnectionState.Closed)//close connection
                     this.mstConn.Close();
                 LogError(ex, this.GetType().Name, MethodBase.GetCurrentMethod().Name, "System CaMedica");
@@ -2558,8 +2570,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.CommandText = "Begin TRANSACTION;" +
                     "\r\nINSERT OR ROLLBACK INTO Sales (BillNo,CustID,DoctorID,TotalItems,TotalTax,TotalAmt,SaleType,PayType,SalesPerson,TransType) values (@BillNo, @CustID, 0, @TotItems, @TaxAmt, @TotalAmt,'SR','SR',@SalesGuy,'R');" +
                     "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @SalesGuy);\t" +
-                    "\r\nUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';" +
-                    "\r\nCOMMIT;";
+                    "\r\nUpdate OR ROLLBACK Mst_AppSett SET currVal = currVal + 1 where upper(settname)='INVSERIES';";
                 this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                 this.mstCmd.Parameters.AddWithValue("@CustID", System.Convert.ToInt32(CustID.Trim()));
                 this.mstCmd.Parameters.AddWithValue("@TotItems", System.Convert.ToInt32(TotalItems));
@@ -2581,11 +2592,9 @@ namespace ValneFen.DAL.Data
                         {
                             string delTransDesc = "Invoice Return " + BillNo.Trim() + " added with details: \nProduct: " + dr["Product"].ToString().Trim() + ", Batch: " + dr["Batch"].ToString().Trim() + ", Expiry date: " + dr["Expiry"].ToString().Trim() + ", Quantity: " + qt1.ToString() + ", Amount: " + am.ToString().Trim();
                             this.mstCmd.CommandType = CommandType.Text;
-                            this.mstCmd.CommandText = "Begin TRANSACTION;" +
-                                "\r\nINSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType) values (@BillNo, @Product, @Batch, @ExpiryDt, 0, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'R');" +
-                                "\r\nUpdate OR ROLLBACK Mst_BatchMaster set qty = qty + @Qty WHERE BatchNo = @Batch;" +
-                                "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);" +
-                                "\r\nCOMMIT;";
+                            this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType) values (@BillNo, @Product, @Batch, @ExpiryDt, 0, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'R');" +
+                                "\r\nUpdate OR ROLLBACK Mst_BatchMaster set qty = qty + @Qty WHERE BatchNo = @Batch AND PCode IN (select PCode from Mst_ProdMaster where PName = @Product);" +
+                                "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);";
                             this.mstCmd.Parameters.AddWithValue("@BillNo", BillNo.Trim());
                             this.mstCmd.Parameters.AddWithValue("@Product", dr["Product"].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr["Batch"].ToString().Trim());
@@ -2605,12 +2614,20 @@ namespace ValneFen.DAL.Data
                         }
                     }
                 }
+                //the header and its lines are saved together, or none of them
+                this.mstCmd.CommandText = "COMMIT;";
+                this.mstCmd.ExecuteNonQuery();
                 returnVal = true;
             }
             catch (Exception ex)
             {
                 returnVal = false; //just in case
                 this.mstCmd.Parameters.Clear();
+                if (this.mstConn.State == ConnectionState.Open && SQLitePCL.raw.sqlite3_get_autocommit(this.mstConn.Handle) == 0)//roll back the header and the lines saved so far
+                {
+                    this.mstCmd.CommandText = "ROLLBACK;";
+                    this.mstCmd.ExecuteNonQuery();
+                }
                 if (this.mstConn.State != ConnectionState.Closed)//close connection
                     this.mstConn.Close();
                 LogError(ex, this.GetType().Name, MethodBase.GetCurrentMethod().Name, "System CaMedica");

@@ -23,6 +23,7 @@ namespace ValneFen.Tests
             DataRow details = db.getProductDetails(product["PKID"].ToString()).Rows[0];
             Assert.Equal(pcode, details["PCode"]);
             Assert.Equal(6.0, details["StateGstP"]);
+            Assert.Equal(20.0, details["MRP"]);
 
             Assert.True(db.CreatePurchase(pcode, "c1", 5, 20m, 0, 6, 6, 22.4m, 112m, DateTime.Today.AddDays(100).ToShortDateString(), 2.4m,
                 distId, "ADMIN", "N", "CETIRIZINE 10", "10 TAB", "N", "ACME PHARMA", "Purchase added", "Existing Product", "10", "PO-2"));

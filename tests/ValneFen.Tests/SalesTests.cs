@@ -46,11 +46,22 @@ namespace ValneFen.Tests
             Assert.Equal(17, Stock(db, "PARACETAMOL"));
             Assert.Equal("V000000002", db.getNewInvoiceNo());
             DataRow line = db.getDSRbyBillNo(billNo).Rows.Cast<DataRow>().Single();
-            Assert.Equal(188.16, (double)line["Amount"], 6);
+            Assert.Equal(168.0, (double)line["Amount"], 6);
             Assert.Equal(DateTime.Today.AddDays(200).ToString("dd-MM-yyyy"), line["Expiry"]);
 
-            Assert.True(db.UpdateCustRewardPoints(custId, 9, billNo, 188.16m, "ADMIN", "9 Points added to customer ID " + custId));
-            Assert.Equal(9, db.getCustRewardPoints(custId));
+            Assert.True(db.UpdateCustRewardPoints(custId, 8, billNo, 168m, "ADMIN", "8 Points added to customer ID " + custId));
+            Assert.Equal(8, db.getCustRewardPoints(custId));
+
+            //a bill whose second line cannot be saved leaves no header, no line, no stock change and the same next number
+            DataTable bill = Shop.BillingInfo();
+            Shop.AddLine(db, bill, "PARACETAMOL", 1, 0);
+            Shop.AddLine(db, bill, "PARACETAMOL", 1, 0);
+            bill.Rows[1]["ExpiryD"] = "";
+            Assert.False(db.CreateInvoice("V000000002", custId.ToString(), docId.ToString(), "2", 12m, 112m, "OTC", "CASH", "ADMIN", "Invoice Header", "Invoice - V000000002 created", bill));
+            Assert.Equal(0, db.SearchInvoices("INVOICE", "V000000002").Rows.Count);
+            Assert.Equal(0, db.getDSRbyBillNo("V000000002").Rows.Count);
+            Assert.Equal(17, Stock(db, "PARACETAMOL"));
+            Assert.Equal("V000000002", db.getNewInvoiceNo());
         }
 
         //job 9: SalesReg holds a bill with a fractional discount; popDrafts lists it; it reopens line for line and is closed by its sale
@@ -77,6 +88,11 @@ namespace ValneFen.Tests
 
             Assert.True(db.UpdateDraftStatus(billNo));
             Assert.Equal(0, db.getDraftsList().Rows.Count);
+
+            //a held bill whose line cannot be saved is not listed
+            bill.Rows[0]["ExpiryD"] = "";
+            Assert.False(db.CreateDraft(db.getNewInvoiceNo(), "9822222222", custId.ToString(), "0", 2, "DRAFT", "ADMIN", "Draft added", "Draft saved", bill));
+            Assert.Equal(0, db.getDraftsList().Rows.Count);
         }
 
         //job 10: SalesReturn finds the sale (a discounted one) by phone and by bill number and puts the returned stock back
@@ -101,6 +117,12 @@ namespace ValneFen.Tests
             Assert.Equal(17, Stock(db, "PARACETAMOL"));
             DataRow ret = db.getDSRbyCustomer(custId, "Y").Rows.Cast<DataRow>().Single(r => r["TransType"].ToString() == "R");
             Assert.Equal(-112.0, ret["TotalAmt"]);
+
+            //a return whose line cannot be saved puts no stock back and is not recorded
+            lines.Rows[0]["Expiry"] = "";
+            Assert.False(db.CreateInvoiceReturn(db.getNewInvoiceNo(), sale.Rows[0]["CustID"].ToString(), "2", 0m, 112m, "ADMIN", "Invoice Return", "Invoice Return", lines));
+            Assert.Equal(17, Stock(db, "PARACETAMOL"));
+            Assert.Single(db.getDSRbyCustomer(custId, "Y").Rows.Cast<DataRow>(), r => r["TransType"].ToString() == "R");
         }
 
         //job 11: SalesSearch over the last 30 days finds today's bill, so do the customer and doctor searches; popDetails shows its lines
@@ -135,13 +157,13 @@ namespace ValneFen.Tests
             Assert.Equal(7L, days.Rows[6]["DayID"]);
             DataRow today = db.getDailySales(7).Rows.Cast<DataRow>().Single();
             Assert.Equal(DateTime.Today.ToString("dd-MM-yyyy"), today["TransDt"]);
-            Assert.Equal(188.16, (double)today["Amount"], 6);
+            Assert.Equal(168.0, (double)today["Amount"], 6);
 
             DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             DataRow month = db.getMonthwiseSales(first.ToString("yyyy-MM-dd"), first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd")).Rows.Cast<DataRow>().Single();
             Assert.Equal(DateTime.Today.ToString("MM/yyyy"), month["SaleMonth"]);
-            Assert.Equal(188.16, month["SaleAmt"]);
-            Assert.Equal(20.16, month["TaxAmt"]);
+            Assert.Equal(168.0, month["SaleAmt"]);
+            Assert.Equal(18.0, month["TaxAmt"]);
         }
 
         //job 24: rptTop10 ranks customers, doctors, the fastest moving and the highest revenue products

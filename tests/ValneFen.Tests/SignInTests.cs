@@ -12,10 +12,16 @@ namespace ValneFen.Tests
         public void SignInNeedsTheRightPasswordAndLogsIn()
         {
             DBSQL db = Shop.Open();
+            string pwdSql = "select UserPwd from Mst_AppUsers where UserName = 'ADMIN'";
+            string shipped = db.getValue(pwdSql, "test");
 
+            Assert.Equal(0, db.AuthenticateUser("admin", "wrong").Rows.Count);
+            Assert.Equal(shipped, db.getValue(pwdSql, "test"));
             DataTable user = db.AuthenticateUser("admin", "Admin@123");
             Assert.Equal("ADMIN", user.Rows[0]["UserRole"]);
-            Assert.Equal(0, db.AuthenticateUser("admin", "wrong").Rows.Count);
+            //the password that the database held encrypted is now held as its hash, and still signs in
+            Assert.NotEqual(shipped, db.getValue(pwdSql, "test"));
+            Assert.Single(db.AuthenticateUser("admin", "Admin@123").Rows);
 
             DataTable settings = db.getAppUserSettings();
             Assert.Contains(settings.Rows.Cast<DataRow>(), r => r["SettName"].ToString() == "INVPAPERTYPE" && r["CurrVal"].ToString() == "A4PLAINPAPER");
@@ -59,6 +65,11 @@ namespace ValneFen.Tests
 
             Assert.True(db.addUserToApp("asha", "Start#1", "APPUSER"));
             Assert.False(db.addUserToApp("ASHA", "Other#2", "ADMIN"));
+            //the same password is stored as another text for another user
+            Assert.True(db.addUserToApp("ravi", "Start#1", "APPUSER"));
+            Assert.NotEqual(db.getValue("select UserPwd from Mst_AppUsers where UserName = 'ASHA'", "test"),
+                db.getValue("select UserPwd from Mst_AppUsers where UserName = 'RAVI'", "test"));
+            Assert.True(db.DisabelAppUser("ravi"));
             Assert.True(db.UpdateAppUserRole("asha", "POWERUSER"));
             Assert.True(db.UpdateAppUserPassword("asha", "Changed#2"));
 

@@ -55,7 +55,8 @@ CREATE TABLE DraftsDetail (PKID INTEGER PRIMARY KEY AUTOINCREMENT, BillNo TEXT N
 
 -- MainWindow.Window_Loaded switches its menus on these role names
 INSERT INTO Mst_AppRoles (RoleName, RoleDesc) VALUES ('SUPERADMIN','Super Administrator'), ('ADMIN','Administrator'), ('POWERUSER','Power User'), ('APPUSER','Application User');
--- DBSQL.getAppUsers hides ADMIN and CAMEDICA, so no window can create them; passwords are AppSec cipher text under DBSQL's key
+-- DBSQL.getAppUsers hides ADMIN and CAMEDICA, so no window can create them; passwords are AppSec cipher text under DBSQL's key,
+-- as older databases hold them: the first sign-in stores each one's hash in its place
 INSERT INTO Mst_AppUsers (UserName, UserPwd, UserRole, UserStatus) VALUES ('ADMIN','LraoBix3pIaG9kgCXfbTrA==','ADMIN','A'), ('CAMEDICA','9I6D9VYK40eYM33eemEdNg==','SUPERADMIN','A');
 -- DBSQL.getNewInvoiceNo builds the bill number from INVLETTER and INVSERIES (SalesReturn searches letter + 9 digits);
 -- getInvoicePaperType reads INVPAPERTYPE

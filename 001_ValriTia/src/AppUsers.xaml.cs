@@ -132,11 +132,12 @@ namespace ValriTia
                     if(objDB.addUserToApp(txtUserName.Text.Trim(), txtPwd.Password.Trim(), cmbRole.SelectedValue.ToString()))
                     {
                         btnAdd.Content = "Reset";
-                        bindGrid(); // refresh grid
-                        // The audit entry is written after the grid refresh. Both success and
-                        // failure are recorded against the logged-in user.
+                        // The audit entry is written before the grid refresh, which selects the
+                        // first row and fills the form with that user. Both success and failure
+                        // are recorded against the logged-in user.
                         objDB.LogAuditTrail("User creation", "New user : " + txtUserName.Text.Trim() +
                                       " created.", Application.Current.Properties["LoggedUser"].ToString());
+                        bindGrid(); // refresh grid
                     }
                     else
                     {

@@ -63,7 +63,7 @@ namespace ValriTia
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 
@@ -85,7 +85,7 @@ namespace ValriTia
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 
@@ -97,8 +97,8 @@ namespace ValriTia
                 {
                     string vdaysCnt = cmbReport.SelectedValue.ToString();
                     DataTable dtSales = objDB.getDailySales(Convert.ToInt32(vdaysCnt));
-                    // With no rows returned, the grid, chart and total keep showing the previous
-                    // selection's data.
+                    // With no rows returned, the grid, chart and total are emptied for this
+                    // selection.
                     if (dtSales.Rows.Count > 0)
                     {
                         string strDailySaleCapt = "Daily Sales volume for last " + vdaysCnt.Trim() + " days";
@@ -120,16 +120,21 @@ namespace ValriTia
                         object objSales = dtSales.Compute("SUM(Amount)", "");
                         if (objSales != System.DBNull.Value)
                         {
-                            // Unlike the load path, this total is the raw sum's text without
-                            // rounding.
-                            lblTotal.Content = objSales.ToString().Trim();
+                            // Rounded to two decimals, as on the load path.
+                            lblTotal.Content = Math.Round(Convert.ToDecimal(objSales), 2).ToString().Trim();
                         }
+                    }
+                    else
+                    {
+                        grdList.ItemsSource = dtSales.DefaultView;
+                        lblTotal.Content = "0";
+                        myChart.PrepareChart(dtSales, "Amount", "No Sales for last " + vdaysCnt.Trim() + " days", "TransDt", "Amount", 2);
                     }
                 }
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 

@@ -683,7 +683,7 @@ namespace ValriTia
                     string apiData =  "/api/tpc/checkUpdates?currentVer=" + version.Trim().Remove(3) + "&AppID=" + "YOUR_APP_ID";
 
                     // A non-success status code is reported as no updates with an error icon;
-                    // network failures throw instead and end in the catch.
+                    // network failures throw instead and end in the catch, which shows them.
                     var apiresult = httpClient.GetAsync(apiData).Result;
 
                     if (apiresult.IsSuccessStatusCode)
@@ -726,6 +726,7 @@ namespace ValriTia
             catch (Exception ex)
             {
                 objDB.LogError(ex, "MainWindow", "MenuItem_Click_Updates", "System");
+                MessageBox.Show("Could not check for updates: " + ex.Message, "Product Updates", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
 
@@ -743,14 +744,15 @@ namespace ValriTia
             try
             {
 
-                var ping = new Ping();
-
-                var host = "google.com";
-                var buffer = new byte[32];
-                var timeout = 10000;
-                var pingOptions = new PingOptions();
-                var reply = ping.Send(host, timeout, buffer, pingOptions);
-                if (reply.Status == IPStatus.Success) bsuccess = true; else bsuccess = false;
+                using (var ping = new Ping())
+                {
+                    var host = "google.com";
+                    var buffer = new byte[32];
+                    var timeout = 10000;
+                    var pingOptions = new PingOptions();
+                    var reply = ping.Send(host, timeout, buffer, pingOptions);
+                    if (reply.Status == IPStatus.Success) bsuccess = true; else bsuccess = false;
+                }
             }
             catch (Exception ex)
             {

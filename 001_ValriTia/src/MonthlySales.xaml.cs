@@ -99,8 +99,8 @@ namespace ValriTia
 
                 // sales figures containing tax amount as well
                 DataTable dtSales = objDB.getMonthwiseSales(strDate1, strDate2);
-                // With no rows, the grid and total keep their previous values, but the chart below
-                // is still redrawn.
+                // With no rows, the grid and total are emptied, and the chart below is redrawn
+                // empty.
                 if (dtSales.Rows.Count > 0)
                 {
                     grdList.ItemsSource = dtSales.DefaultView;
@@ -112,6 +112,11 @@ namespace ValriTia
                         lblTotal.Content = Math.Round(Convert.ToDecimal(objSales), 2).ToString().Trim() + " / " +
                             Math.Round(Convert.ToDecimal(objTax), 2).ToString().Trim();
                     }
+                }
+                else
+                {
+                    grdList.ItemsSource = dtSales.DefaultView;
+                    lblTotal.Content = "0 / 0";
                 }
                 // prepare chart
                 string strMonthlySaleCapt = "Monthly Sales volume";

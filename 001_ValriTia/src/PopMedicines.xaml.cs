@@ -78,6 +78,7 @@ namespace ValriTia
                 // An empty string is an empty sequence, so the grid shows no rows.
                 grdProdList.ItemsSource = "";
                 lblMsg.Content = "No medicines found." ;
+                lblMsg.Visibility = System.Windows.Visibility.Visible;
             }
         }
 
@@ -118,8 +119,8 @@ namespace ValriTia
                     grdBatchList.SelectedIndex = 0;
                     grdBatchList.Focus();
                     grdProdList.Visibility = System.Windows.Visibility.Hidden;
-                    // Appends to the label's current content rather than replacing it.
-                    lblMsg.Content += " for Product code " + ProductCode + " (" + ProductName + ")";
+                    // Replaces the label's content, so only the product looked up last is named.
+                    lblMsg.Content = " for Product code " + ProductCode + " (" + ProductName + ")";
                     // A new list is made for each product choice, so only the last chosen
                     // product's values are kept.
                     MedDetails = new List<string>();
@@ -132,7 +133,7 @@ namespace ValriTia
                 else
                 {
                     grdBatchList.ItemsSource = "";
-                    lblMsg.Content += " for Product code " + ProductCode + " (" + ProductName + ") - No Batches found.";
+                    lblMsg.Content = " for Product code " + ProductCode + " (" + ProductName + ") - No Batches found.";
                 }
 
             }
@@ -148,9 +149,8 @@ namespace ValriTia
                 object batchObj = grdBatchList.SelectedItem;
                 string batchNo = ((System.Data.DataRowView)batchObj).Row.ItemArray[0].ToString();
                 string batchProdName = ((System.Data.DataRowView)batchObj).Row.ItemArray[1].ToString();
-                // Parsed as a 16-bit integer. A quantity that is not a whole number within Int16
-                // range throws here, before anything is appended, so the window stays open.
-                int batchQty = Convert.ToInt16(((System.Data.DataRowView)batchObj).Row.ItemArray[2].ToString());
+                // Parsed as a 32-bit integer, as the whole quantities of Mst_BatchMaster are.
+                int batchQty = Convert.ToInt32(((System.Data.DataRowView)batchObj).Row.ItemArray[2].ToString());
                 string batchExpiry = ((System.Data.DataRowView)batchObj).Row.ItemArray[3].ToString();
                 MedDetails.Add(batchProdName.Trim());
                 MedDetails.Add(batchExpiry.Trim());
@@ -182,7 +182,7 @@ namespace ValriTia
                         grdBatchList.SelectedIndex = 0;
                         grdBatchList.Focus();
                         grdProdList.Visibility = System.Windows.Visibility.Hidden;
-                        lblMsg.Content += " for Product code " + ProductCode + " (" + ProductName + ")";
+                        lblMsg.Content = " for Product code " + ProductCode + " (" + ProductName + ")";
                         MedDetails = new List<string>();
                         MedDetails.Add(ProductName);
                         MedDetails.Add(stateGST);
@@ -193,7 +193,7 @@ namespace ValriTia
                     else
                     {
                         grdBatchList.ItemsSource = "";
-                        lblMsg.Content += " for Product code " + ProductCode + " (" + ProductName + ") - NO Batches found.";
+                        lblMsg.Content = " for Product code " + ProductCode + " (" + ProductName + ") - NO Batches found.";
                     }
                 }
             }
@@ -213,7 +213,7 @@ namespace ValriTia
                     object batchObj = grdBatchList.SelectedItem;
                     string batchNo = ((System.Data.DataRowView)batchObj).Row.ItemArray[0].ToString();
                     string batchProdName = ((System.Data.DataRowView)batchObj).Row.ItemArray[1].ToString();
-                    int batchQty = Convert.ToInt16(((System.Data.DataRowView)batchObj).Row.ItemArray[2].ToString());
+                    int batchQty = Convert.ToInt32(((System.Data.DataRowView)batchObj).Row.ItemArray[2].ToString());
                     string batchExpiry = ((System.Data.DataRowView)batchObj).Row.ItemArray[3].ToString();
                     MedDetails.Add(batchProdName.Trim());
                     MedDetails.Add(batchExpiry.Trim());

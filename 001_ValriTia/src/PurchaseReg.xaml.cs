@@ -113,7 +113,10 @@ namespace ValriTia
                 PurchaseDetail.AcceptChanges();
 
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message, "Transaction Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
         }
 
@@ -137,10 +140,9 @@ namespace ValriTia
                 {
                     if (dlg.FileName != null && dlg.FileName.Length > 0)
                     {
-                        // File.Copy is called without the overwrite flag, so choosing an existing
-                        // file raises an IOException, which the catch below shows as a transaction
-                        // error.
-                        File.Copy(StrFile, dlg.FileName);
+                        // The dialog has already asked before an existing file is replaced, so
+                        // File.Copy overwrites it.
+                        File.Copy(StrFile, dlg.FileName, true);
                         MessageBox.Show("Microsoft Excel CSV template file has been saved at " + dlg.FileName, "File Saved", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                     else
@@ -347,6 +349,9 @@ namespace ValriTia
                         pcode = lblPCode.Content.ToString().Trim();
                     }
 
+                    // An empty GST box counts as 0, as in CalcTotals; isFormReady needs only one.
+                    if (txtSGst.Text.Trim().Length == 0) { txtSGst.Text = "0"; }
+                    if (txtCGst.Text.Trim().Length == 0) { txtCGst.Text = "0"; }
                     // Net rate, total and tax amount are parsed from labels that only CalcTotals
                     // fills. If it has not run since the form was cleared, those labels are empty,
                     // Convert.ToDecimal throws, and the outer catch shows the error. The
@@ -439,10 +444,6 @@ namespace ValriTia
                 {
                     MissingText = MissingText + "Price/Rate \n";
                 }
-                if (txtPacking.Text.Trim().Length == 0)
-                {
-                    MissingText = MissingText + "Packing \n";
-                }
                 if (txtReQty.Text.Trim().Length == 0)
                 {
                     MissingText = MissingText + "Minimum quantity level for re-order \n";
@@ -505,7 +506,8 @@ namespace ValriTia
         /// </summary>
         private void cmbDist_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lblDistID.Content = cmbDist.SelectedValue.ToString();
+            // Rebinding the list clears the selection, and with it the stored key.
+            lblDistID.Content = cmbDist.SelectedValue?.ToString();
             if (stkMain.Visibility != Visibility.Visible)
             {
                 stkMain.Visibility = Visibility.Visible;
@@ -559,8 +561,8 @@ namespace ValriTia
 
         /// <summary>
         /// Shared by the Add Distributor buttons on both tabs. Opens admDistributors modally, then
-        /// reloads the manual tab's distributor combo if that window reports an addition. All
-        /// status text goes to lblDist.
+        /// reloads both tabs' distributor combos if that window reports an addition. All status
+        /// text goes to lblDist.
         /// </summary>
         private void btnDist_Click(object sender, RoutedEventArgs e)
         {
@@ -578,6 +580,9 @@ namespace ValriTia
                         cmbDist.ItemsSource = dtdist.DefaultView;
                         cmbDist.SelectedValuePath = "PKID";
                         cmbDist.DisplayMemberPath = "DName";
+                        cmbDist2.ItemsSource = dtdist.DefaultView;
+                        cmbDist2.SelectedValuePath = "PKID";
+                        cmbDist2.DisplayMemberPath = "DName";
                         lblDist.Content = "Distributor has been added to dropdown list";
                     }
                     else
@@ -623,9 +628,8 @@ namespace ValriTia
 
                 if (txtQty.Text.Trim().Length > 0)
                 {
-                    // Convert.ToInt16 limits the quantity here to 32767; a larger number throws
-                    // OverflowException and the catch reports it on lblDist.
-                    Qty = Convert.ToInt16(txtQty.Text.Trim());
+                    // The same whole-number range as the quantity the save converts with ToInt32.
+                    Qty = Convert.ToInt32(txtQty.Text.Trim());
                 }
                 if (txtDisc.Text.Trim().Length > 0)
                 {
@@ -744,13 +748,14 @@ namespace ValriTia
         }
 
         /// <summary>
-        /// Puts the import tab's selected key into lblDistID, the same label the manual save reads,
-        /// and reveals the manual entry panel. The import itself reads cmbDist2.SelectedValue
-        /// directly.
+        /// Selects the import tab's distributor in the manual tab's combo too, whose selection
+        /// sets lblDistID, the label the manual save reads, so the manual save goes to the
+        /// distributor that tab shows; it also reveals the manual entry panel. The import itself
+        /// reads cmbDist2.SelectedValue directly.
         /// </summary>
         private void cmbDist2_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            lblDistID.Content = cmbDist2.SelectedValue.ToString();
+            cmbDist.SelectedValue = cmbDist2.SelectedValue;
             if (stkMain.Visibility != Visibility.Visible)
             {
                 stkMain.Visibility = Visibility.Visible;
@@ -761,7 +766,7 @@ namespace ValriTia
         /// Imports purchases from a CSV file: a distributor must be selected, the whole file must
         /// pass validateCSV, and then each parsed row is priced and saved on its own. Rows whose
         /// save returns false are counted, and the total is reported at the end. Exceptions are
-        /// logged through objDB.LogError and not shown.
+        /// logged through objDB.LogError and shown.
         /// </summary>
         private void btnFileImport_Click(object sender, RoutedEventArgs e)
         {
@@ -815,7 +820,6 @@ namespace ValriTia
                                     FinalTotal = FinalTotal - subTotal;
 
                                     String PopLog = "Purchase added";
-                                    String PopLogDesc = "New Product purchased (CSV File import) " + Qty.ToString() + " " + itm.ProdName + " from " + itm.Company + " for amount " + FinalTotal.ToString();
                                     String IsNewProd = "Y";
                                     // A product counts as existing when the lookup by name and
                                     // company returns a non-empty code. That code is then passed
@@ -825,13 +829,13 @@ namespace ValriTia
                                     {
                                         IsNewProd = "N";
                                     }
-                                    // The same CreatePurchase signature as the manual save, but
-                                    // the distributor key is converted with ToInt16 and the
-                                    // re-order quantity is passed as text.
+                                    String PopLogDesc = (IsNewProd == "Y" ? "New Product" : "Existing Product") + " purchased (CSV File import) " + Qty.ToString() + " " + itm.ProdName + " from " + itm.Company + " for amount " + FinalTotal.ToString();
+                                    // The same CreatePurchase signature as the manual save, with
+                                    // the re-order quantity passed as text.
                                     if (objDB.CreatePurchase(pcode, itm.BatchNo.Trim(), itm.Quantity, itm.Price,
                                             itm.DiscPercent, itm.StateGst, itm.CentreGst,
                                             NetTotal, FinalTotal,
-                                            itm.ExpiryDate, TaxAmt, Convert.ToInt16(cmbDist2.SelectedValue.ToString()),
+                                            itm.ExpiryDate, TaxAmt, Convert.ToInt32(cmbDist2.SelectedValue.ToString()),
                                             LogonUser, IsNewProd, itm.ProdName, itm.Packing, itm.IsHSN, itm.Company, PopLog, 
                                             PopLogDesc, itm.ReOrderQty.ToString(), itm.PO) == true)
                                     {
@@ -870,6 +874,7 @@ namespace ValriTia
             catch (Exception ex)
             {
                 objDB.LogError(ex, "PurchaseReg", "btnFileImport", LogonUser);
+                MessageBox.Show("Error: " + ex.Message, "Transaction Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -1082,9 +1087,10 @@ namespace ValriTia
             catch (Exception ex)
             {
                 // Read or indexing errors, such as a line with fewer than thirteen fields, are
-                // logged and stop the scan; the result then rests on the errors gathered from
-                // earlier lines.
+                // logged and stop the scan; they are reported with the errors gathered from
+                // earlier lines, so the file is not imported.
                 objDB.LogError(ex, "validateCSV", "btnFileImport", LogonUser);
+                FinalMessage = FinalMessage + "\n" + ex.Message;
             }
             // Any collected text fails the whole file and shows the report, so nothing is
             // imported.

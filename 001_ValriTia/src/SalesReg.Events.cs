@@ -579,8 +579,8 @@ namespace ValriTia
 
         /// <summary>
         /// On Tab or Enter, looks up a 10-digit phone and fills the patient boxes, or clears them
-        /// for a new patient; any other length shows a reminder only. Exceptions are swallowed, so
-        /// a failed lookup leaves the boxes as they were.
+        /// for a new patient; any other length shows a reminder only. Exceptions are shown and
+        /// logged; a failed lookup leaves the boxes as they were.
         /// </summary>
         private void txtcustPhone_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
@@ -623,15 +623,17 @@ namespace ValriTia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception excp)
             {
+                MessageBox.Show("Error: " + excp.Message);
+                objDB.LogError(excp, "SalesReg", "txtcustPhone_KeyDown", LogonUser);
             }
         }
 
         /// <summary>
         /// On Tab or Enter with at least 4 characters, searches doctors by name. One match fills
         /// the ID and name, several matches load all of them into cmbDoctor with the first chosen,
-        /// and none shows the Add New mode. Errors are swallowed.
+        /// and none shows the Add New mode. Errors are shown and logged.
         /// </summary>
         private void txtDoctor_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
@@ -688,8 +690,10 @@ namespace ValriTia
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception excp)
             {
+                MessageBox.Show("Error: " + excp.Message);
+                objDB.LogError(excp, "SalesReg", "txtDoctor_KeyDown", LogonUser);
             }
 
         }
@@ -890,8 +894,8 @@ namespace ValriTia
 
         /// <summary>
         /// A bill already marked saved goes straight to PDF; otherwise it is validated, saved and
-        /// then exported. saveInvoice shows its own errors and does not throw, so CreateInvoicePdf
-        /// runs after it either way.
+        /// then exported. saveInvoice shows its own errors and does not throw, so the PDF is made
+        /// only when InvoiceSaved shows that the save succeeded.
         /// </summary>
         private void btnFile_Click(object sender, RoutedEventArgs e)
         {
@@ -906,7 +910,10 @@ namespace ValriTia
                     if (IsDataValid())
                     {
                         saveInvoice();
-                        CreateInvoicePdf();
+                        if (InvoiceSaved)
+                        {
+                            CreateInvoicePdf();
+                        }
                     }
                 }
             }
@@ -919,7 +926,7 @@ namespace ValriTia
 
         /// <summary>
         /// Prints a saved bill, first saving it when its number is not found in the database. An
-        /// unsaved bill is validated, saved and printed.
+        /// unsaved bill is validated, saved and printed. A bill whose save fails is not printed.
         /// </summary>
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
@@ -931,14 +938,20 @@ namespace ValriTia
                     {
                         saveInvoice();
                     }
-                    printInvoice();
+                    if (InvoiceSaved)
+                    {
+                        printInvoice();
+                    }
                 }
                 else
                 {
                     if (IsDataValid())
                     {
                         saveInvoice();
-                        printInvoice();
+                        if (InvoiceSaved)
+                        {
+                            printInvoice();
+                        }
                     }
                 }
             }
@@ -1471,13 +1484,16 @@ namespace ValriTia
         /// <summary>
         /// Validates, refreshes the totals, shows past dues, then writes header and lines in one
         /// CreateInvoice call. On success it adds reward points for a known patient, sets
-        /// InvoiceSaved, enables printing and marks the source draft as used. Invalid data returns
-        /// after IsDataValid's message; failures show a message and are logged, never thrown.
+        /// InvoiceSaved, enables printing, turns Save off until a new bill and marks the source
+        /// draft as used. InvoiceSaved is cleared first, so invalid data, which returns after
+        /// IsDataValid's message, and failures, which show a message and are logged, never
+        /// thrown, leave it false.
         /// </summary>
         private void saveInvoice()
         {
             try
             {
+                InvoiceSaved = false;
                 if (IsDataValid())
                 {
                     //Total items
@@ -1492,6 +1508,8 @@ namespace ValriTia
                     {
                         lblTotalAmt.Content = Convert.ToDecimal(sumObj1).ToString("0.00");
                     }
+                    // less the bill discount typed in txtDiscAdj
+                    txtDiscAdj_LostFocus(this, null);
                     //Tax Amount
                     object sumObj2 = BillingInfo.Compute("SUM(TotalTax)", "BatchNo <> ''");
                     if (sumObj2 != System.DBNull.Value)
@@ -1547,19 +1565,18 @@ namespace ValriTia
                     {
                         // Points need a positive reward percentage and a known patient ID.
                         // Example: 2% of 1250.00 gives 25 points; Math.Round takes ties to even,
-                        // so 2% of 625.00 is 12.5 and becomes 12. Convert.ToInt16 limits points
-                        // and customer ID to 32767; larger values throw into the catch after the
-                        // invoice has already been written.
+                        // so 2% of 625.00 is 12.5 and becomes 12.
                         if (RewardPercent > 0 && CustID.Length > 0 && CustID != "0")
                         {
                             decimal billAmount = Convert.ToDecimal(lblTotalAmt.Content.ToString().Trim());
-                            int PointsToAdd = Convert.ToInt16(Math.Round(RewardPercent * billAmount / 100));
+                            int PointsToAdd = Convert.ToInt32(Math.Round(RewardPercent * billAmount / 100));
                             string RewardComment = PointsToAdd.ToString() + " Points added to customer ID " + CustID + " for Bill No " + lblInv.Content.ToString().Trim();
-                            objDB.UpdateCustRewardPoints(Convert.ToInt16(CustID), PointsToAdd, lblInv.Content.ToString().Trim(), billAmount, LogonUser, RewardComment);
+                            objDB.UpdateCustRewardPoints(Convert.ToInt32(CustID), PointsToAdd, lblInv.Content.ToString().Trim(), billAmount, LogonUser, RewardComment);
                         }
 
                         InvoiceSaved = true;
                         btnPrint.IsEnabled = true;
+                        btnSave.IsEnabled = false;
                         // A reopened draft is marked as used only after the invoice itself has
                         // been saved.
                         if(this.draftBill != null)
@@ -1819,10 +1836,10 @@ namespace ValriTia
         }
 
         /// <summary>
-        /// Subtracts the discount box from the current net amount label each time the box loses
-        /// focus, so leaving it twice subtracts twice: 500.00 with 20 becomes 480.00, then 460.00.
-        /// Any grid total refresh recomputes the label from the lines and drops the adjustment. An
-        /// empty label makes the conversion throw and shows the error message.
+        /// Sets the net amount label to the lines' total less the discount box each time the box
+        /// loses focus, so leaving it twice gives the same amount: 500.00 with 20 becomes 480.00.
+        /// Any grid total refresh recomputes the label from the lines and drops the adjustment, and
+        /// saveInvoice takes it off again. With no batched line the label is left as it is.
         /// </summary>
         private void txtDiscAdj_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -1835,9 +1852,10 @@ namespace ValriTia
                 {
                     discAdj = Convert.ToDecimal(txtDiscAdj.Text.Trim());
                 }
-                if (lblTotalAmt.Content != null)
+                object sumObj1 = BillingInfo.Compute("SUM(AMT)", "BatchNo <> ''");
+                if (sumObj1 != System.DBNull.Value)
                 {
-                    billTotal = Convert.ToDecimal(lblTotalAmt.Content.ToString().Trim());
+                    billTotal = Convert.ToDecimal(sumObj1);
                     billTotal = billTotal - discAdj;
                     lblTotalAmt.Content = billTotal.ToString("0.00");
                 }
@@ -2137,7 +2155,7 @@ namespace ValriTia
 
                     if (CustID != "0" && CustID.Length > 0)
                     {
-                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt16(CustID));
+                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
                         // saveInvoice has already added this bill's points to the stored balance.
                         int PointsInHand = CustPoints;
 
@@ -2272,7 +2290,7 @@ namespace ValriTia
 
                     if (CustID != "0" && CustID.Length > 0)
                     {
-                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt16(CustID));
+                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
                         int PointsInHand = CustPoints;
 
                         MigraDoc.DocumentObjectModel.Tables.Row itemrowR = itemtable.AddRow();

@@ -107,9 +107,10 @@ namespace ValriTia
                         lblNewBill.Content = strNewBill;
 
                         tblDetail = objDB.getSRInvoicesItems(tblData.Rows[0]["BillNo"].ToString());
+                        // The grid always shows this invoice's lines, none if it has none.
+                        grdList.ItemsSource = tblDetail.DefaultView;
                         if (tblDetail.Rows.Count > 0)
                         {
-                            grdList.ItemsSource = tblDetail.DefaultView;
                             // Before any edits, the totals describe the original sale: quantities
                             // and amounts over lines with a non-zero sold quantity. Compute yields
                             // DBNull when no row matches, and then the labels keep whatever they
@@ -123,6 +124,11 @@ namespace ValriTia
                             // Tax is never computed here; the label is fixed at 0.00 and is saved
                             // as such.
                             lblTotalTax.Content = "0.00";
+                        }
+                        else
+                        {
+                            lblTotalQty.Content = "0";
+                            lblTotalAmt.Content = "0.00";
                         }
                     }
                     else
@@ -142,7 +148,7 @@ namespace ValriTia
                     txtSearch.Focus();
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         #region Grid Events
@@ -239,23 +245,23 @@ namespace ValriTia
                 {
                     DataRow dr       = (e.Row.Item as DataRowView).Row;
                     string  txtValue = ((TextBox)(e.EditingElement)).Text;
-                    // Empty or 0 text cancels the commit at once, so nothing is written to the
-                    // row.
-                    if (txtValue == "" || txtValue == "0") { e.Cancel = true; return; }
+                    // Empty text is taken as a return of 0, so a corrected line drops its earlier
+                    // return quantity and total.
+                    if (txtValue == "") { txtValue = "0"; ((TextBox)(e.EditingElement)).Text = txtValue; }
                     if (((object)e.Column.Header).ToString().ToUpper() == "RETURN")
                     {
                         if (isNumeric(txtValue))
                         {
                             // Example: a line sold 5 at unit price 12.50 with a return of 3 stores
-                            // 3 and 37.50. A return of 6 is refused, the editor text becomes 0 and
-                            // a message is shown.
+                            // 3 and 37.50. A return of 6 or of -1 is refused, the editor text
+                            // becomes 0 and a message is shown.
                             int    soldqty     = Convert.ToInt32(dr[4].ToString());
                             decimal unitprice  = Convert.ToDecimal(dr[8].ToString());
                             int    returnqty   = Convert.ToInt32(txtValue);
-                            if (returnqty > soldqty)
+                            if (returnqty > soldqty || returnqty < 0)
                             {
                                 ((TextBox)(e.EditingElement)).Text = "0";
-                                MessageBox.Show("Return quantity should not be more than sold quantity.", "Please check return quantity", MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show("Return quantity should not be negative or more than sold quantity.", "Please check return quantity", MessageBoxButton.OK, MessageBoxImage.Error);
                             }
                             else
                             {

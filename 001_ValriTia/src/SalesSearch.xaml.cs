@@ -82,7 +82,11 @@ namespace ValriTia
                     grdList.Visibility  = Visibility.Collapsed;
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message);
+                objDB.LogError(ex, "SalesSearch", "Window_Loaded", LogonUser);
+            }
         }
 
         private void cmbCust_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -94,7 +98,7 @@ namespace ValriTia
                 if (chkRet.IsChecked == true) isRet = "Y";
 
                 // SelectedValue is the customer's PKID. If it is null or not an integer, the
-                // exception is swallowed and the grid keeps its previous contents.
+                // exception is shown and logged.
                 DataTable dtSearch = objDB.getDSRbyCustomer(Convert.ToInt32(cmbCust.SelectedValue.ToString()), isRet);
                 // Fetch the data by called DB method
                 if (dtSearch.Rows.Count > 0)
@@ -111,7 +115,11 @@ namespace ValriTia
                     grdList.Visibility  = Visibility.Collapsed;
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message);
+                objDB.LogError(ex, "SalesSearch", "cmbCust_SelectionChanged", LogonUser);
+            }
         }
 
         /// <summary>
@@ -140,7 +148,11 @@ namespace ValriTia
                     grdList.Visibility  = Visibility.Collapsed;
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message);
+                objDB.LogError(ex, "SalesSearch", "cmbDoc_SelectionChanged", LogonUser);
+            }
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)
@@ -211,7 +223,11 @@ namespace ValriTia
                 popWin.Owner     = this;
                 popWin.ShowDialog();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error: " + ex.Message);
+                objDB.LogError(ex, "SalesSearch", "Detailslink_Click", LogonUser);
+            }
         }
         #endregion
     }

@@ -42,13 +42,15 @@ namespace ValriTia
             bool result = false;
             try
             {
-                Ping p = new Ping();
-                String host = "google.com";
-                byte[] buffer = new byte[32];
-                int timeout = 10000;
-                PingOptions pingOptions = new PingOptions();
-                PingReply reply = p.Send(host, timeout, buffer, pingOptions);
-                result = (reply.Status == IPStatus.Success);
+                using (Ping p = new Ping())
+                {
+                    String host = "google.com";
+                    byte[] buffer = new byte[32];
+                    int timeout = 10000;
+                    PingOptions pingOptions = new PingOptions();
+                    PingReply reply = p.Send(host, timeout, buffer, pingOptions);
+                    result = (reply.Status == IPStatus.Success);
+                }
             }
             catch (Exception) { }
             return result;

@@ -109,9 +109,9 @@ namespace ValriTia
                 string BkupType = "";
                 string Note = "";
 
-                // The name joins day, month, year and hour with no separators or zero padding, so
+                // The name joins the zero-padded day, month, year and hour with no separators, so
                 // two backups taken within the same hour get the same file name.
-                BkupFileName = "PelmenexDb" + DateTime.Now.Day.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Year.ToString() + DateTime.Now.Hour.ToString() + ".bak";
+                BkupFileName = "PelmenexDb" + DateTime.Now.ToString("ddMMyyyyHH") + ".bak";
 
                 // The type code passed to CreateDBbackup and the note in the audit text are both
                 // fixed at a full backup.
@@ -133,18 +133,26 @@ namespace ValriTia
                 //perform backup
                 if (Directory.Exists(dbkupPath))
                 {
-                    // The audit entry is written only after CreateDBbackup returns. A backup that
-                    // throws therefore leaves no history row and goes to the error log instead.
-                    this.objDB.CreateDBbackup(bkpath, BkupType);
-                    //record to audit log....include the local folder in the description
-                    this.objDB.LogAuditTrail("Backup", BkupFileName + " - "+ Note + " backup created and copied to " + dbkupPath, LogonUser);
+                    // The audit entry is written only after CreateDBbackup reports success. A
+                    // backup that fails therefore leaves no history row, goes to the error log
+                    // and is shown.
+                    if (this.objDB.CreateDBbackup(bkpath, BkupType))
+                    {
+                        //record to audit log....include the local folder in the description
+                        this.objDB.LogAuditTrail("Backup", BkupFileName + " - "+ Note + " backup created and copied to " + dbkupPath, LogonUser);
 
-                    //Show result message
-                    System.Windows.MessageBox.Show("Data backup is successful. Please check below file for details:\n\n" + bkpath, "Backup Successful",
-                    MessageBoxButton.OK, MessageBoxImage.Information);
-                    // Reloading after the audit write makes the new backup show up in the history
-                    // grid and in its count.
-                    this.refreshGrid();
+                        //Show result message
+                        System.Windows.MessageBox.Show("Data backup is successful. Please check below file for details:\n\n" + bkpath, "Backup Successful",
+                        MessageBoxButton.OK, MessageBoxImage.Information);
+                        // Reloading after the audit write makes the new backup show up in the
+                        // history grid and in its count.
+                        this.refreshGrid();
+                    }
+                    else
+                    {
+                        System.Windows.MessageBox.Show("Data backup was not successful. Please check the folder location for saving backups.", "Backup Failed",
+                        MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
                 }
 
             }

@@ -84,6 +84,11 @@ namespace ValriTia
                 else
                 {
                     this.lblMsg.Content = "No Charities found. Please add New.";
+                    // The emptied list, and the form cleared as New clears it, show nothing
+                    // of a record just deleted.
+                    this.grdList.ItemsSource = dt.DefaultView;
+                    this.btnNew.Content = "New";
+                    this.btnNew_Click(this, null);
                     this.btnNew.Content = "Save";
                     this.btnDelete.IsEnabled = false;
                     this.btnUpdate.IsEnabled = false;
@@ -190,11 +195,15 @@ namespace ValriTia
                         System.Windows.MessageBox.Show("Charity information Updated", "Information Updated",
                             MessageBoxButton.OK, MessageBoxImage.Information);
 
+                        // The grid is reloaded only after a successful update, so the form
+                        // returns to the first row; a failed one keeps the edits on screen.
+                        this.bindGrid();
                     }
-
-                    // The grid is reloaded whether or not updateCharity reported success, so the
-                    // form returns to the first row either way.
-                    this.bindGrid();
+                    else
+                    {
+                        System.Windows.MessageBox.Show("Charity information was not updated.", "Not Updated",
+                            MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    }
                 }
                 else
                 {

@@ -211,21 +211,18 @@ namespace ValriTia
                         txtDues.Text = "0";
                     txtAddr.Text = drv["custAddr"].ToString().Trim();
 
-                    if (drv["RewardPoints"] != null)
+                    // Redeem and Show are enabled only when the row's points are above zero; a
+                    // value of 0 or none disables both. Non-numeric text throws, lblMsg shows it
+                    // and the buttons stay as they were.
+                    if (drv["RewardPoints"] != DBNull.Value && Convert.ToInt32(drv["RewardPoints"].ToString()) > 0)
                     {
-                        // Redeem and Show are enabled only when the row's points are above zero; a
-                        // value of 0 disables both. Non-numeric text or a value outside
-                        // -32768..32767 throws, lblMsg shows it and the buttons stay as they were.
-                        if (Convert.ToInt16(drv["RewardPoints"].ToString()) > 0)
-                        {
-                            btnRedeem.IsEnabled = true;
-                            btnShow.IsEnabled = true;
-                        }
-                        else
-                        {
-                            btnRedeem.IsEnabled = false;
-                            btnShow.IsEnabled = false;
-                        }
+                        btnRedeem.IsEnabled = true;
+                        btnShow.IsEnabled = true;
+                    }
+                    else
+                    {
+                        btnRedeem.IsEnabled = false;
+                        btnShow.IsEnabled = false;
                     }
                 }
             }
@@ -267,6 +264,11 @@ namespace ValriTia
                 else// no data 
                 {
                     lblMsg.Content = "No Customers found. Please add New.";
+                    // The emptied list, and the form cleared as New clears it, show nothing
+                    // of a record just deleted.
+                    grdList.ItemsSource = dtDist.DefaultView;
+                    btnNew.Content = "New";
+                    btnNew_Click(this, null);
                     // With an empty list the caption becomes "Save", so the first click saves
                     // instead of clearing.
                     btnNew.Content = "Save";
@@ -292,9 +294,9 @@ namespace ValriTia
                 if (cID.Length > 0)
                 {
                     admPoints AddPts = new admPoints();
-                    // The ID is converted to Int16 before it is handed to admPoints, which is
+                    // The ID is converted to an int before it is handed to admPoints, which is
                     // opened without blocking this window.
-                    AddPts.CustomerID = Convert.ToInt16(cID);
+                    AddPts.CustomerID = Convert.ToInt32(cID);
                     AddPts.Show();
                 }
             }
@@ -320,14 +322,14 @@ namespace ValriTia
                         // The balance is read fresh from the database, not from the grid. With a
                         // balance of 50, entering 50 redeems and entering 60 shows the warning
                         // below.
-                        if (this.objDB.getCustRewardPoints(Convert.ToInt16(cID)) >= xpts)
+                        if (this.objDB.getCustRewardPoints(Convert.ToInt32(cID)) >= xpts)
                         {
                             // The same text is passed to RedeemPoints and shown in the success
                             // message, e.g. "20 Points redeemed for customer by" followed by the
                             // user name.
                             string PreResult = xpts.ToString() + " Points redeemed for customer by " + this.LogonUser;
 
-                            if (this.objDB.RedeemPoints(Convert.ToInt16(cID), xpts, this.LogonUser, PreResult))
+                            if (this.objDB.RedeemPoints(Convert.ToInt32(cID), xpts, this.LogonUser, PreResult))
                             {
                                 MessageBox.Show(PreResult, "Redeem Success", MessageBoxButton.OK, MessageBoxImage.Information);
                             }

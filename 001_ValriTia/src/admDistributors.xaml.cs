@@ -248,6 +248,11 @@ namespace ValriTia
                 else// no data 
                 {
                     lblMsg.Content = "No Distributor found. Please add New.";
+                    // The emptied list, and the form cleared as New clears it, show nothing
+                    // of a record just deleted.
+                    grdList.ItemsSource = dtDist.DefaultView;
+                    btnNew.Content = "New";
+                    btnNew_Click(this, null);
                     // An empty list puts the form straight into Save mode, so the first click
                     // saves.
                     btnNew.Content = "Save";

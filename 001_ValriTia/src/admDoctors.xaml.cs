@@ -195,6 +195,11 @@ namespace ValriTia
                 else
                 {
                     lblMsg.Content = "No Doctors found. Please add New.";
+                    // The emptied list, and the form cleared as New clears it, show nothing
+                    // of a record just deleted.
+                    grdList.ItemsSource = dt.DefaultView;
+                    btnNew.Content = "New";
+                    btnNew_Click(this, null);
                     btnNew.Content = "Save";
                     btnDelete.IsEnabled = false;
                     btnUpdate.IsEnabled = false;

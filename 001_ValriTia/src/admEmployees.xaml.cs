@@ -10,6 +10,7 @@
 using ValneFen.DAL.Data;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -42,8 +43,9 @@ namespace ValriTia
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
                 objDB = new DBSQL(strCon,strPath);
                 bindGrid();
-                // Only today or later can be picked as an end date.
-                dpEnd.BlackoutDates.AddDatesInPast();
+                // Only today or later can be picked as an end date; an earlier stored end date is
+                // still shown, as the picker then starts at that date.
+                dpEnd.DisplayDateStart = DateTime.Today;
             }
             catch (Exception Ex)
             {
@@ -203,17 +205,15 @@ namespace ValriTia
         {
             try
             {
-                // When the selection is cleared, SelectedValue is null, .Row throws and the empty
-                // catch ignores it.
-                DataRow row = ((DataRowView)grdList.SelectedValue).Row;
+                // When the selection is cleared, SelectedValue is null and so is the row.
+                DataRow row = (grdList.SelectedValue as DataRowView)?.Row;
                 if (row != null)
                 {
                     lblID.Content = row["PKID"].ToString().Trim();
                     txtPhone.Text = row["Phone"].ToString().Trim();
                     // EmpName holds "Last, First": "Doe, Jane" splits into index 0 "Doe" for the
                     // last name and index 1 " Jane", trimmed to "Jane", for the first. A name
-                    // without a comma makes index 1 throw, and the empty catch leaves the
-                    // remaining boxes unchanged.
+                    // without a comma makes index 1 throw, and the catch shows the error.
                     string[] strSplit=row["EmpName"].ToString().Split(new char[]{','});
                     txtFname.Text = strSplit[1].Trim();
                     txtLname.Text = strSplit[0].Trim();
@@ -237,12 +237,11 @@ namespace ValriTia
                     {
                         chkPolice.IsChecked = false;
                     }
-                    // Blank date text clears the picker instead of parsing; non-blank text must
-                    // parse as a date, otherwise the catch swallows the error and the end date is
-                    // left unset.
+                    // Blank date text clears the picker instead of parsing; non-blank text is the
+                    // dd-MM-yyyy text of getEmployeesALL.
                     if (row["EmpStart"].ToString().Trim().Length > 0)
                     {
-                        dpStart.SelectedDate = DateTime.Parse(row["EmpStart"].ToString());
+                        dpStart.SelectedDate = DateTime.ParseExact(row["EmpStart"].ToString(), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -250,7 +249,7 @@ namespace ValriTia
                     }
                     if (row["EmpEnd"].ToString().Trim().Length > 0)
                     {
-                        dpEnd.SelectedDate = DateTime.Parse(row["EmpEnd"].ToString());
+                        dpEnd.SelectedDate = DateTime.ParseExact(row["EmpEnd"].ToString(), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -260,8 +259,9 @@ namespace ValriTia
                 }
 
             }
-            catch (Exception)
+            catch (Exception Ex)
             {
+                lblMsg.Content = Ex.Message;
             }
         }
         /// <summary>
@@ -300,7 +300,7 @@ namespace ValriTia
                     }
                     if (dt.Rows[0]["EmpStart"].ToString().Trim().Length > 0)
                     {
-                        dpStart.SelectedDate = DateTime.Parse(dt.Rows[0]["EmpStart"].ToString());
+                        dpStart.SelectedDate = DateTime.ParseExact(dt.Rows[0]["EmpStart"].ToString(), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -308,7 +308,7 @@ namespace ValriTia
                     }
                     if (dt.Rows[0]["EmpEnd"].ToString().Trim().Length > 0)
                     {
-                        dpEnd.SelectedDate = DateTime.Parse(dt.Rows[0]["EmpEnd"].ToString());
+                        dpEnd.SelectedDate = DateTime.ParseExact(dt.Rows[0]["EmpEnd"].ToString(), "dd-MM-yyyy", CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -319,6 +319,11 @@ namespace ValriTia
                 else
                 {
                     lblMsg.Content = "No Employees found. Please add New.";
+                    // The emptied list, and the form cleared as New clears it, show nothing
+                    // of a record just deleted.
+                    grdList.ItemsSource = dt.DefaultView;
+                    btnNew.Content = "New";
+                    btnNew_Click(this, null);
                     btnNew.Content = "Save";
                     btnDelete.IsEnabled = false;
                     btnUpdate.IsEnabled = false;

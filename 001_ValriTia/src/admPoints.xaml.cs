@@ -26,9 +26,9 @@ namespace ValriTia
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
                 objDB = new DBSQL(ConnStrMySQL, FilePath);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
-                
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 
@@ -37,7 +37,8 @@ namespace ValriTia
             try
             {
                 // An empty result leaves the grid unbound. Any error, including an unset objDB
-                // after a failed constructor, is swallowed and leaves a blank grid.
+                // after a failed constructor, which the constructor has shown, is swallowed and
+                // leaves a blank grid.
                 DataTable dt = objDB.getCustRewardDetails(CustomerID);
                 if(dt.Rows.Count > 0)
                 {

@@ -2,11 +2,11 @@
  * Loads the shop's stored application settings into the window's fields when it opens, and writes
  * edited values back when Update is pressed. The DBSQL object built in the constructor from
  * application-wide properties serves every database call. Window_Loaded keeps the settings rows in
- * tblAppSettings, and btnUpdate_Click later compares each field with that same snapshot, so it
- * saves only values that changed or have no row yet. Choosing an invoice format looks up that
- * format's sample image for the preview, whether the user picks it or Window_Loaded selects the
- * stored one. The logo button saves a chosen file path at once, apart from Update, and the rewards
- * check box only shows or hides the reward fields.
+ * tblAppSettings, and btnUpdate_Click compares each field with that snapshot, so it saves only
+ * values that changed or have no row yet, then reloads it. Choosing an invoice format looks up
+ * that format's sample image for the preview, whether the user picks it or Window_Loaded selects
+ * the stored one. The logo button saves a chosen file path at once, apart from Update, and the
+ * rewards check box only shows or hides the reward fields.
  */
 using ValneFen.DAL.Data;
 using System;
@@ -26,9 +26,9 @@ namespace ValriTia
     public partial class admSettings : Window
     {
         /// <summary>
-        /// tblAppSettings holds the SettName/CurrVal rows read once in Window_Loaded and is never
-        /// reloaded, so a second Update still compares against the values from when the window
-        /// opened; LogonUser goes to the error log.
+        /// tblAppSettings holds the SettName/CurrVal rows read in Window_Loaded and reloaded after
+        /// each Update, so a second Update compares against the values stored by the first;
+        /// LogonUser goes to the error log.
         /// </summary>
         DBSQL objDB; DataTable tblAppSettings; DataTable tblInvFormats; string LogonUser = "";
 
@@ -234,8 +234,9 @@ namespace ValriTia
             {
                 lblMsg.Content = "Application Error " + ex.Message;
                 // Load errors are both shown and written through LogError with the window name,
-                // method name and current user; the other handlers only show them.
-                objDB.LogError(ex, "admSettings", "Window_loaded", LogonUser);
+                // method name and current user; the other handlers only show them. objDB is null
+                // when the constructor failed, and then the error is only shown.
+                objDB?.LogError(ex, "admSettings", "Window_loaded", LogonUser);
             }
         }
 
@@ -270,6 +271,8 @@ namespace ValriTia
                         bmp.BeginInit();
                         MemoryStream memstream = new MemoryStream();
                         recx.Save(memstream, ImageFormat.Bmp);
+                        recx.Dispose();
+                        ms.Dispose();
                         // Save also leaves this stream at its end, so it is rewound before EndInit
                         // decodes it.
                         memstream.Seek(0, SeekOrigin.Begin);
@@ -760,9 +763,9 @@ namespace ValriTia
 
 
                 }
-                // When nothing was saved no message appears. Because tblAppSettings is not
-                // reloaded, a later click after a first save still takes the new-install branch
-                // and writes every non-empty field again.
+                // When nothing was saved no message appears. tblAppSettings is reloaded, so a later
+                // click compares with the values saved now.
+                tblAppSettings = objDB.getAppUserSettings();
                 if (sMsg.Length > 0)
                 {
                     MessageBox.Show("Following changes have been saved:\n" + sMsg, "Success", MessageBoxButton.OK, MessageBoxImage.Information);

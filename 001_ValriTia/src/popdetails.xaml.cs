@@ -67,7 +67,8 @@ namespace ValriTia
             }
             catch (Exception exp)
             {
-
+                lblMsg.Content = "Error: " + exp.Message;
+                objDB.LogError(exp, "popDetails", "Window_Loaded", LogonUser);
             }
         }
     }

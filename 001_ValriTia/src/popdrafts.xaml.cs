@@ -83,7 +83,8 @@ namespace ValriTia
             }
             catch (Exception exp)
             {
-
+                MessageBox.Show(exp.Message);
+                objDB.LogError(exp, "popDrafts", "Window_Loaded", LogonUser);
             }
         }
 

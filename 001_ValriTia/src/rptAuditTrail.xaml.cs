@@ -99,52 +99,60 @@ namespace ValriTia
 
         /// <summary>
         /// Example: with the box at "30" and user "ALL", 30 differs from 90, so the rows are
-        /// fetched again for 30 days and replace tblAuditList; with the box at "90", the loaded
-        /// rows are filtered instead. Text above 32767 makes Convert.ToInt16 throw
-        /// OverflowException here.
+        /// fetched again for 30 days into a table of their own, and tblAuditList keeps every
+        /// user's rows of 90 days; with the box at "90", those rows are filtered instead. Text
+        /// above 32767 makes Convert.ToInt16 throw OverflowException, shown in the label.
         /// </summary>
         private void cmbDist_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            //capture user selection
-            if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
+            try
             {
-                int days = Convert.ToInt16(txtDays.Text);
-                selectedDistb = cmbDist.SelectedValue.ToString();
-                tblAuditList = objDB.getAuditTrailByUser(selectedDistb, days);
+                //capture user selection
+                if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
+                {
+                    int days = Convert.ToInt16(txtDays.Text);
+                    selectedDistb = cmbDist.SelectedValue.ToString();
+                    DataTable tblDays = objDB.getAuditTrailByUser(selectedDistb, days);
+                    grdList.ItemsSource = tblDays.DefaultView;
+                    if (tblDays.Rows.Count > 0)
+                    {
+                        lblMsg.Content = tblDays.Rows.Count.ToString() + " record(s) found";
+                    }
+                    else
+                    {
+                        lblMsg.Content = "No record(s) found";
+                    }
+                    return;
+                }
+
+                //get selected records
                 if (tblAuditList.Rows.Count > 0)
                 {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
-                    lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                    selectedDistb = cmbDist.SelectedValue.ToString();
+                    if (selectedDistb != "ALL")
+                    {
+                        DataView dv = new DataView(tblAuditList);
+                        // Doubling single quotes keeps the user name one filter literal, so O'Neil
+                        // becomes 'O''Neil'.
+                        dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
+                        grdList.ItemsSource = dv;
+                        lblMsg.Content = dv.Count.ToString() + " record(s) found";
+                    }
+                    else
+                    {
+                        grdList.ItemsSource = tblAuditList.DefaultView;
+                        lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                    }
                 }
                 else
                 {
+                    grdList.ItemsSource = tblAuditList.DefaultView;
                     lblMsg.Content = "No record(s) found";
                 }
-                return;
             }
-
-            //get selected records
-            if (tblAuditList.Rows.Count > 0)
+            catch (Exception ex)
             {
-                selectedDistb = cmbDist.SelectedValue.ToString();
-                if (selectedDistb != "ALL")
-                {
-                    DataView dv = new DataView(tblAuditList);
-                    // Doubling single quotes keeps the user name one filter literal, so O'Neil
-                    // becomes 'O''Neil'.
-                    dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
-                    grdList.ItemsSource = dv;
-                    lblMsg.Content = dv.Count.ToString() + " record(s) found";
-                }
-                else
-                {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
-                    lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
-                }
-            }
-            else
-            {
-                lblMsg.Content = "No medicine(s) found";
+                lblMsg.Content = "Error: " + ex.Message;
             }
         }
     }

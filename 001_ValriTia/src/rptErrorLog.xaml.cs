@@ -26,8 +26,8 @@ namespace ValriTia
         public int defDaysLimit { get; set; }
         string LogonUser = "";
         /// <summary>
-        /// Holds the database error rows from the last query, and the in-memory user filter works
-        /// only on these rows.
+        /// Holds every user's database error rows of the first load's days, and the in-memory
+        /// user filter works only on these rows.
         /// </summary>
         DataTable tblAuditList = new DataTable();
         string selectedDistb = "";
@@ -104,50 +104,59 @@ namespace ValriTia
         }
 
         /// <summary>
-        /// Example: with the box at "7" and user "ALL", seven days are fetched again for everyone;
-        /// with the box at "90" and a named user, the loaded rows are filtered. Text above 32767
-        /// makes Convert.ToInt16 throw OverflowException, and this handler does not catch it.
+        /// Example: with the box at "7" and user "ALL", seven days are fetched again for everyone
+        /// into a table of their own, and tblAuditList keeps every user's rows of 90 days; with
+        /// the box at "90" and a named user, those rows are filtered. Text above 32767 makes
+        /// Convert.ToInt16 throw OverflowException, shown in the label.
         /// </summary>
         private void cmbDist_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            //capture user selection
-            if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
+            try
             {
-                int days = Convert.ToInt16(txtDays.Text);
-                selectedDistb = cmbDist.SelectedValue.ToString();
-                tblAuditList = objDB.getErrorLogByUser(selectedDistb, days);
+                //capture user selection
+                if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
+                {
+                    int days = Convert.ToInt16(txtDays.Text);
+                    selectedDistb = cmbDist.SelectedValue.ToString();
+                    DataTable tblDays = objDB.getErrorLogByUser(selectedDistb, days);
+                    grdList.ItemsSource = tblDays.DefaultView;
+                    if (tblDays.Rows.Count > 0)
+                    {
+                        lblMsg.Content = tblDays.Rows.Count.ToString() + " record(s) found";
+                    }
+                    else
+                    {
+                        lblMsg.Content = "No record(s) found";
+                    }
+                    return;
+                }
+
+                //get selected records
                 if (tblAuditList.Rows.Count > 0)
                 {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
-                    lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                    selectedDistb = cmbDist.SelectedValue.ToString();
+                    if (selectedDistb != "ALL")
+                    {
+                        DataView dv = new DataView(tblAuditList);
+                        dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
+                        grdList.ItemsSource = dv;
+                        lblMsg.Content = dv.Count.ToString() + " record(s) found";
+                    }
+                    else
+                    {
+                        grdList.ItemsSource = tblAuditList.DefaultView;
+                        lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                    }
                 }
                 else
                 {
+                    grdList.ItemsSource = tblAuditList.DefaultView;
                     lblMsg.Content = "No record(s) found";
                 }
-                return;
             }
-
-            //get selected records
-            if (tblAuditList.Rows.Count > 0)
+            catch (Exception ex)
             {
-                selectedDistb = cmbDist.SelectedValue.ToString();
-                if (selectedDistb != "ALL")
-                {
-                    DataView dv = new DataView(tblAuditList);
-                    dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
-                    grdList.ItemsSource = dv;
-                    lblMsg.Content = dv.Count.ToString() + " record(s) found";
-                }
-                else
-                {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
-                    lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
-                }
-            }
-            else
-            {
-                lblMsg.Content = "No medicine(s) found";
+                lblMsg.Content = "Error: " + ex.Message;
             }
         }
     }

@@ -484,8 +484,8 @@ namespace ValriTia
                 string cFirmAdd4 = "Thanking you.\n\r\n\rPlease send in your claim letter in two copies to get the receipt.\t\t(Seal & Signature)";
                 Paragraph paragraph4 = addressFrame4.AddParagraph(cFirmAdd4);
                 
-                paragraph2.Format.Font.Name = "Verdana";
-                paragraph2.Format.Font.Size = 8;
+                paragraph4.Format.Font.Name = "Verdana";
+                paragraph4.Format.Font.Size = 8;
 
                 // Add the footer text
                 Paragraph paragraph5 = section.Footers.Primary.AddParagraph();

@@ -84,7 +84,7 @@ namespace ValriTia
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 
@@ -106,7 +106,7 @@ namespace ValriTia
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
 
@@ -118,7 +118,7 @@ namespace ValriTia
                 // chart caption.
                 string selectedYear = this.cmbReport.SelectedValue.ToString();
                 DataTable med = objDB.getTop10(top10Entity, Convert.ToInt32(selectedYear));
-                // With no rows, the grid, total and chart keep what the previous day count showed.
+                // With no rows, the grid, total and chart are emptied for the new day count.
                 if (med.Rows.Count > 0)
                 {
                     grdList.ItemsSource = med.DefaultView;
@@ -135,12 +135,18 @@ namespace ValriTia
                     string param = "On the basis of Sales data for last " + selectedYear.Trim() + " days";
                     this.myChart.PrepareChart(med, "Amount", param, "ItemName", "Total",1);
                 }
+                else
+                {
+                    grdList.ItemsSource = med.DefaultView;
+                    this.lblTotal.Content = "0";
+                    this.myChart.PrepareChart(med, "Amount", "No Sales data for last " + selectedYear.Trim() + " days", "ItemName", "Total", 1);
+                }
 
 
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show("Error: " + ex.Message);
             }
         }
     }

@@ -3089,8 +3089,9 @@ namespace ValneFen.DAL.Data
             return retVal;
         }
 
-        public void CreateDBbackup(string backupFilePath, string backupFull)
+        public bool CreateDBbackup(string backupFilePath, string backupFull)
         {
+            bool retVal = false;
             String main = backupFilePath;
             try
             {
@@ -3102,6 +3103,7 @@ namespace ValneFen.DAL.Data
                     destination.Open();
                     srcCon.BackupDatabase(destination);
                 }
+                retVal = true;
             }
             catch (Exception ex)
             {
@@ -3114,6 +3116,7 @@ namespace ValneFen.DAL.Data
                 if (this.mstConn.State != ConnectionState.Closed)//close connection
                     this.mstConn.Close();
             }
+            return retVal;
         }
 
         //generic method to return value

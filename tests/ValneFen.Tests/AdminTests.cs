@@ -207,7 +207,9 @@ namespace ValneFen.Tests
             Assert.Equal(backupFolder.ToUpper(), stored);
 
             string backupFile = Path.Combine(backupFolder, "PelmenexDb.bak");
-            db.CreateDBbackup(backupFile, "T");
+            Assert.True(db.CreateDBbackup(backupFile, "T"));
+            //a folder that is gone gives no backup, and says so
+            Assert.False(db.CreateDBbackup(Path.Combine(folder, "gone", "PelmenexDb.bak"), "T"));
             db.LogAuditTrail("Backup", "PelmenexDb.bak - Full backup created and copied to " + backupFolder, "ADMIN");
 
             DBSQL copy = new DBSQL(backupFile, folder);

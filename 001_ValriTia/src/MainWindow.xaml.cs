@@ -19,10 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ValneFen.DAL.Data;
 using Microsoft.Win32;
-using WiaPd = global::PdfSharp.Drawing;
-using LilmDrawingImg =global::System.Drawing;
-using LilaDoc =global::MigraDoc.DocumentObjectModel;
-using Lila_D3_RC =global::MigraDoc.Rendering;
 using Newtonsoft.Json;
 
 namespace ValriTia

@@ -25,7 +25,7 @@ namespace ValriTia
     {
         #region variables
 
-        DBSQL myObj;
+        DBSQL objDB;
         #endregion
         /// <summary>
         /// Must be set before Show; it is read only once, in Window_Loaded.
@@ -33,14 +33,14 @@ namespace ValriTia
         public string MedNameToSearch { get; set; }
         public string ProductCode { get; set; }
         public string ProductName { get; set; }
-        public string H1snCode { get; set; }
+        public string IsHSN { get; set; }
         public string stateGST { get; set; }
         public string centerGST { get; set; }
         public string MRP { get; set; }
         public string Packing { get; set; }
         /// <summary>
         /// Filled by position, not by name: 0 product name, 1 stateGST, 2 centerGST, 3 MRP, 4
-        /// Packing, then from the batch row 5 product name, 6 expiry, 7 batch number, 8 H1snCode.
+        /// Packing, then from the batch row 5 product name, 6 expiry, 7 batch number, 8 IsHSN.
         /// It is created only when a product has batches and is completed only when a batch is
         /// chosen.
         /// </summary>
@@ -53,7 +53,7 @@ namespace ValriTia
             // get connection string
             string strConn = Application.Current.Properties["DbConnStr"].ToString();
             // create database instance
-            myObj = new DBSQL(strConn, dbPath);
+            objDB = new DBSQL(strConn, dbPath);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -62,7 +62,7 @@ namespace ValriTia
             lblMsg.Visibility = System.Windows.Visibility.Hidden;
 
             // load data grid from database
-            DataTable dt = myObj.SearchMedicines(MedNameToSearch);
+            DataTable dt = objDB.SearchMedicines(MedNameToSearch);
             if (dt.Rows.Count > 0)
             {
                 // load the details
@@ -88,11 +88,11 @@ namespace ValriTia
             {
                 object productObj = grdProdList.SelectedItem;
                 // Copies by column position from the search result: 0 code, 1 name, 2 packing, 3
-                // H1snCode, 5 stateGST, 6 centerGST, 7 MRP; column 4 is not taken. With no
+                // IsHSN, 5 stateGST, 6 centerGST, 7 MRP; column 4 is not taken. With no
                 // selected item, the Row access fails and the properties keep their old values.
                 ProductCode = ((System.Data.DataRowView)productObj).Row.ItemArray[0].ToString();
                 ProductName = ((System.Data.DataRowView)productObj).Row.ItemArray[1].ToString();
-                H1snCode = ((System.Data.DataRowView)productObj).Row.ItemArray[3].ToString();
+                IsHSN = ((System.Data.DataRowView)productObj).Row.ItemArray[3].ToString();
                 stateGST = ((System.Data.DataRowView)productObj).Row.ItemArray[5].ToString();
                 centerGST = ((System.Data.DataRowView)productObj).Row.ItemArray[6].ToString();
                 MRP = ((System.Data.DataRowView)productObj).Row.ItemArray[7].ToString();
@@ -112,7 +112,7 @@ namespace ValriTia
                 lblMsg.Visibility = System.Windows.Visibility.Visible;
 
                 // Uses the ProductCode recorded by the last selection change.
-                DataTable dt = myObj.SearchBatches(ProductCode);
+                DataTable dt = objDB.SearchBatches(ProductCode);
                 if (dt.Rows.Count > 0)
                 {
                     grdBatchList.ItemsSource = dt.DefaultView;
@@ -155,7 +155,7 @@ namespace ValriTia
                 MedDetails.Add(batchProdName.Trim());
                 MedDetails.Add(batchExpiry.Trim());
                 MedDetails.Add(batchNo.Trim());
-                MedDetails.Add(H1snCode);
+                MedDetails.Add(IsHSN);
                 // Closing hands control back with MedDetails holding all nine entries.
                 this.Close();
             }
@@ -175,7 +175,7 @@ namespace ValriTia
                     grdBatchList.Visibility = System.Windows.Visibility.Visible;
                     lblMsg.Visibility = System.Windows.Visibility.Visible;
 
-                    DataTable dt = myObj.SearchBatches(ProductCode);
+                    DataTable dt = objDB.SearchBatches(ProductCode);
                     if (dt.Rows.Count > 0)
                     {
                         grdBatchList.ItemsSource = dt.DefaultView;
@@ -207,7 +207,7 @@ namespace ValriTia
             try
             {
                 // Enter on a batch does the same as double-clicking it: it appends the batch's
-                // name, expiry and number plus H1snCode, then closes the window.
+                // name, expiry and number plus IsHSN, then closes the window.
                 if (e.Key.Equals(Key.Enter))
                 {
                     object batchObj = grdBatchList.SelectedItem;
@@ -218,7 +218,7 @@ namespace ValriTia
                     MedDetails.Add(batchProdName.Trim());
                     MedDetails.Add(batchExpiry.Trim());
                     MedDetails.Add(batchNo.Trim());
-                    MedDetails.Add(H1snCode);
+                    MedDetails.Add(IsHSN);
                     this.Close();
                 }
             }

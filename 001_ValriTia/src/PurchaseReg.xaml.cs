@@ -886,7 +886,7 @@ namespace ValriTia
         /// </summary>
         public List<PurchaseItem> ReadCSV(String fileName)
         {
-            List<PurchaseItem> PurchseItems = new List<PurchaseItem>();
+            List<PurchaseItem> PurchaseItems = new List<PurchaseItem>();
 
             try
             {
@@ -906,7 +906,7 @@ namespace ValriTia
                         item.AddItem(parts[0], parts[1], parts[2], parts[3], parts[4], Convert.ToInt16(parts[5]),
                             Convert.ToDecimal(parts[6]), Convert.ToDecimal(parts[7]), Convert.ToDecimal(parts[8]),
                             Convert.ToDecimal(parts[9]), parts[10], parts[11], Convert.ToInt16(parts[12]));
-                        PurchseItems.Add(item);
+                        PurchaseItems.Add(item);
                     }
                 }
 
@@ -915,7 +915,7 @@ namespace ValriTia
             {
                 objDB.LogError(ex, "PurchaseReg", "ReadCSV", LogonUser);
             }
-            return PurchseItems;
+            return PurchaseItems;
         }
 
         /// <summary>

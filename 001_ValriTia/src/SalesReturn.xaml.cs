@@ -80,13 +80,13 @@ namespace ValriTia
                 // querying.
                 if (strSearch.Length == 10)
                 {
-                    string strds = cmbSearch.SelectedValue.ToString().Trim();
-                    tblData      = objDB.SearchInvoices(strds.Trim(), strSearch.Trim());
+                    string searchType = cmbSearch.SelectedValue.ToString().Trim();
+                    tblData      = objDB.SearchInvoices(searchType.Trim(), strSearch.Trim());
                     if (tblData.Rows.Count == 0)
                     {
                         stkHeader.Visibility      = Visibility.Collapsed;
                         btnSalesReturn.Visibility = Visibility.Collapsed;
-                        MessageBox.Show("No Sales Invoices found for " + strds.Trim() + " = " + strSearch.Trim(), "Not Found", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show("No Sales Invoices found for " + searchType.Trim() + " = " + strSearch.Trim(), "Not Found", MessageBoxButton.OK, MessageBoxImage.Information);
                         txtSearch.Focus();
                     }
                     else if (tblData.Rows.Count == 1)

@@ -241,10 +241,10 @@ namespace ValriTia
         {
             try
             {
-                DataTable dtDist = this.objDB.getCustomersALL(false); //do not get Deleted
-                if (dtDist.Rows.Count > 0)
+                DataTable dtCust = this.objDB.getCustomersALL(false); //do not get Deleted
+                if (dtCust.Rows.Count > 0)
                 {
-                    grdList.ItemsSource = dtDist.DefaultView;
+                    grdList.ItemsSource = dtCust.DefaultView;
 
                     btnDelete.IsEnabled = true;
                     btnUpdate.IsEnabled = true;
@@ -253,20 +253,20 @@ namespace ValriTia
                     // the point buttons. The lines after it then write row 0 into the fields
                     // again, this time without trimming.
                     grdList.SelectedIndex = 0;
-                    lblID.Content = dtDist.Rows[0]["PKID"].ToString();
-                    txtPhone.Text = dtDist.Rows[0]["Phone"].ToString();
-                    txtName.Text = dtDist.Rows[0]["CustName"].ToString();
-                    txtDues.Text = dtDist.Rows[0]["PastDues"].ToString();
-                    txtAddr.Text = dtDist.Rows[0]["CustAddr"].ToString();
+                    lblID.Content = dtCust.Rows[0]["PKID"].ToString();
+                    txtPhone.Text = dtCust.Rows[0]["Phone"].ToString();
+                    txtName.Text = dtCust.Rows[0]["CustName"].ToString();
+                    txtDues.Text = dtCust.Rows[0]["PastDues"].ToString();
+                    txtAddr.Text = dtCust.Rows[0]["CustAddr"].ToString();
 
-                    lblMsg.Content = dtDist.Rows.Count.ToString() + " Customers found";
+                    lblMsg.Content = dtCust.Rows.Count.ToString() + " Customers found";
                 }
                 else// no data 
                 {
                     lblMsg.Content = "No Customers found. Please add New.";
                     // The emptied list, and the form cleared as New clears it, show nothing
                     // of a record just deleted.
-                    grdList.ItemsSource = dtDist.DefaultView;
+                    grdList.ItemsSource = dtCust.DefaultView;
                     btnNew.Content = "New";
                     btnNew_Click(this, null);
                     // With an empty list the caption becomes "Save", so the first click saves

@@ -36,9 +36,9 @@ namespace ValriTia
                 // and ToString throws. objDB then stays unset and the window opens showing only
                 // the error.
                 string FilePath = Application.Current.Properties["SqlitePath"].ToString();
-                string ConnStrMySQL = Application.Current.Properties["DbConnStr"].ToString();
+                string ConnStr = Application.Current.Properties["DbConnStr"].ToString();
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
-                objDB = new DBSQL(ConnStrMySQL, FilePath);
+                objDB = new DBSQL(ConnStr, FilePath);
                 bindComboRecipients();
             }
             catch (Exception ex)
@@ -255,19 +255,19 @@ namespace ValriTia
                     
 
                     //Detailed descrition - variables are in order in the message
-                    string dd = "Payment of Rupees "  //please don't change the word "Payment"
+                    string payDetails = "Payment of Rupees "  //please don't change the word "Payment"
                                 + txtAmt.Text.Trim() + 
                                 " given to a "                              
                                 + PersonType + 
                                 " for the reason - " 
                                 + txtReason.Text.Trim();
 
-                    // With amount 500, type Doctor and reason 'Stock advance', dd reads 'Payment
-                    // of Rupees 500 given to a Doctor for the reason - Stock advance'.
+                    // With amount 500, type Doctor and reason 'Stock advance', payDetails reads
+                    // 'Payment of Rupees 500 given to a Doctor for the reason - Stock advance'.
                     // addPayment's boolean result picks the message, and the form is left filled
                     // afterwards.
                     if (objDB.addPayment(PersonID, PersonType, Convert.ToDecimal(txtAmt.Text.Trim()), txtReason.Text.Trim(), 
-                        LogonUser, "Payment Added", dd, "PAID"))
+                        LogonUser, "Payment Added", payDetails, "PAID"))
                     {
                         MessageBox.Show("Payment information saved", "Added", MessageBoxButton.OK, MessageBoxImage.Information);
                     }

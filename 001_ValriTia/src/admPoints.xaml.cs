@@ -22,9 +22,9 @@ namespace ValriTia
             try
             {
                 string FilePath = Application.Current.Properties["SqlitePath"].ToString();
-                string ConnStrMySQL = Application.Current.Properties["DbConnStr"].ToString();
+                string ConnStr = Application.Current.Properties["DbConnStr"].ToString();
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
-                objDB = new DBSQL(ConnStrMySQL, FilePath);
+                objDB = new DBSQL(ConnStr, FilePath);
             }
             catch(Exception ex)
             {

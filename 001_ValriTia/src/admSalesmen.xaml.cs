@@ -25,9 +25,9 @@ namespace ValriTia
             try
             {
                 string FilePath = Application.Current.Properties["SqlitePath"].ToString();
-                string ConnStrMySQL = Application.Current.Properties["DbConnStr"].ToString();
+                string ConnStr = Application.Current.Properties["DbConnStr"].ToString();
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
-                objDB = new DBSQL(ConnStrMySQL, FilePath);
+                objDB = new DBSQL(ConnStr, FilePath);
                 bindGrid(); 
             }
             catch (Exception ex)
@@ -84,9 +84,9 @@ namespace ValriTia
                         // A positive value from addSalesman counts as success; it sits in lblID
                         // until bindGrid replaces it with the first row's PKID. Zero or less is
                         // reported as a possibly duplicate phone.
-                        int countHours  = objDB.addSalesman(txtName.Text.Trim(), txtPhone.Text.Trim(), txtEmail.Text.Trim(), txtComp.Text.Trim(), dues);
-                        lblID.Content = countHours.ToString();
-                        if (countHours > 0)
+                        int iID = objDB.addSalesman(txtName.Text.Trim(), txtPhone.Text.Trim(), txtEmail.Text.Trim(), txtComp.Text.Trim(), dues);
+                        lblID.Content = iID.ToString();
+                        if (iID > 0)
                         {
                             MessageBox.Show("Salesman information Added", "Added", MessageBoxButton.OK, MessageBoxImage.Information);
                             btnNew.Content = "New";

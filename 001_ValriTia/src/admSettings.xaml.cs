@@ -265,13 +265,13 @@ namespace ValriTia
                         // System.Drawing decodes the stored bytes in whatever format they use, and
                         // the result is then re-encoded as BMP into a second stream, which is what
                         // BitmapImage reads.
-                        var recx = System.Drawing.Image.FromStream(ms);
+                        var sampleImage = System.Drawing.Image.FromStream(ms);
 
                         BitmapImage bmp = new BitmapImage();
                         bmp.BeginInit();
                         MemoryStream memstream = new MemoryStream();
-                        recx.Save(memstream, ImageFormat.Bmp);
-                        recx.Dispose();
+                        sampleImage.Save(memstream, ImageFormat.Bmp);
+                        sampleImage.Dispose();
                         ms.Dispose();
                         // Save also leaves this stream at its end, so it is rewound before EndInit
                         // decodes it.

@@ -40,10 +40,10 @@ namespace ValriTia
             {
                 // These keys are set in App.Application_Startup. A missing key makes ToString
                 // throw, the catch shows the message, and both combos stay empty.
-                string SQLiteConStr = Application.Current.Properties["SqlitePath"].ToString();
+                string SqlitePath = Application.Current.Properties["SqlitePath"].ToString();
                 string connstr = Application.Current.Properties["DbConnStr"].ToString();
                 LogonUser = Application.Current.Properties["LoggedUser"].ToString();
-                objDB = new DBSQL(connstr, SQLiteConStr);
+                objDB = new DBSQL(connstr, SqlitePath);
                 bindComboRecipients(); 
             }
             catch(Exception ex)

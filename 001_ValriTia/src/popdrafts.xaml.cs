@@ -92,10 +92,10 @@ namespace ValriTia
         {
             try
             {
-                object productObj = grdList.SelectedItem;
+                object draftObj = grdList.SelectedItem;
                 // Reads by column position, so the draft list's first column must hold the invoice
                 // number.
-                InvoiceCode = ((System.Data.DataRowView)productObj).Row.ItemArray[0].ToString();
+                InvoiceCode = ((System.Data.DataRowView)draftObj).Row.ItemArray[0].ToString();
             }
             catch (Exception exp)
             {

@@ -24,10 +24,10 @@ public partial class PurchaseSearch : Window
     public PurchaseSearch()
     {
         InitializeComponent();
-        string YearSchemePath = Application.Current.Properties["SqlitePath"].ToString();
+        string SqlitePath = Application.Current.Properties["SqlitePath"].ToString();
         string ConnStr = Application.Current.Properties["DbConnStr"].ToString();
         LogonUser = Application.Current.Properties["LoggedUser"].ToString();
-        objDB = new DBSQL(ConnStr, YearSchemePath);
+        objDB = new DBSQL(ConnStr, SqlitePath);
         // The grid stays hidden until a search returns at least one row.
         grdList.Visibility = Visibility.Collapsed;
         System.Data.DataTable dt = objDB.getDistributorsCombo();

@@ -116,8 +116,8 @@ namespace ValriTia
             {
                 // The DayID of the chosen row is the day count given to getTop10 and shown in the
                 // chart caption.
-                string selectedYear = this.cmbReport.SelectedValue.ToString();
-                DataTable med = objDB.getTop10(top10Entity, Convert.ToInt32(selectedYear));
+                string selectedDays = this.cmbReport.SelectedValue.ToString();
+                DataTable med = objDB.getTop10(top10Entity, Convert.ToInt32(selectedDays));
                 // With no rows, the grid, total and chart are emptied for the new day count.
                 if (med.Rows.Count > 0)
                 {
@@ -132,14 +132,14 @@ namespace ValriTia
 
                     }
 
-                    string param = "On the basis of Sales data for last " + selectedYear.Trim() + " days";
+                    string param = "On the basis of Sales data for last " + selectedDays.Trim() + " days";
                     this.myChart.PrepareChart(med, "Amount", param, "ItemName", "Total",1);
                 }
                 else
                 {
                     grdList.ItemsSource = med.DefaultView;
                     this.lblTotal.Content = "0";
-                    this.myChart.PrepareChart(med, "Amount", "No Sales data for last " + selectedYear.Trim() + " days", "ItemName", "Total", 1);
+                    this.myChart.PrepareChart(med, "Amount", "No Sales data for last " + selectedDays.Trim() + " days", "ItemName", "Total", 1);
                 }
 
 

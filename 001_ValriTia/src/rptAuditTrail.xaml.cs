@@ -31,7 +31,7 @@ namespace ValriTia
         public int defDaysLimit { get; set; }
         string LogonUser = "";
         DataTable tblAuditList = new DataTable();
-        string selectedDistb = "";
+        string selectedUser = "";
 
         #endregion
         public rptAuditTrail()
@@ -62,13 +62,13 @@ namespace ValriTia
                 if (tblAppUsers.Rows.Count > 0)
                 {
                     tblAppUsers.Rows.InsertAt(dr, 0);
-                    cmbDist.ItemsSource = tblAppUsers.DefaultView;
-                    cmbDist.SelectedValuePath = "Username";
-                    cmbDist.DisplayMemberPath = "Username";
+                    cmbUser.ItemsSource = tblAppUsers.DefaultView;
+                    cmbUser.SelectedValuePath = "Username";
+                    cmbUser.DisplayMemberPath = "Username";
                     // Selecting index 0 raises SelectionChanged right away, before the load below,
                     // so the handler sees the empty initial table and sets a message that the
                     // following lines overwrite.
-                    cmbDist.SelectedIndex = 0;
+                    cmbUser.SelectedIndex = 0;
                 }
 
                 tblAuditList = objDB.getAuditTrailByUser("ALL", defDaysLimit);
@@ -92,7 +92,7 @@ namespace ValriTia
         {
             if (!char.IsDigit(e.Text[0]))
             {
-                // Mark event as handled, which will disclude this input from the Textbox
+                // Mark event as handled, which will exclude this input from the Textbox
                 e.Handled = true;
             }
         }
@@ -103,7 +103,7 @@ namespace ValriTia
         /// user's rows of 90 days; with the box at "90", those rows are filtered instead. Text
         /// above 32767 makes Convert.ToInt16 throw OverflowException, shown in the label.
         /// </summary>
-        private void cmbDist_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cmbUser_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
@@ -111,8 +111,8 @@ namespace ValriTia
                 if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
                 {
                     int days = Convert.ToInt16(txtDays.Text);
-                    selectedDistb = cmbDist.SelectedValue.ToString();
-                    DataTable tblDays = objDB.getAuditTrailByUser(selectedDistb, days);
+                    selectedUser = cmbUser.SelectedValue.ToString();
+                    DataTable tblDays = objDB.getAuditTrailByUser(selectedUser, days);
                     grdList.ItemsSource = tblDays.DefaultView;
                     if (tblDays.Rows.Count > 0)
                     {
@@ -128,13 +128,13 @@ namespace ValriTia
                 //get selected records
                 if (tblAuditList.Rows.Count > 0)
                 {
-                    selectedDistb = cmbDist.SelectedValue.ToString();
-                    if (selectedDistb != "ALL")
+                    selectedUser = cmbUser.SelectedValue.ToString();
+                    if (selectedUser != "ALL")
                     {
                         DataView dv = new DataView(tblAuditList);
                         // Doubling single quotes keeps the user name one filter literal, so O'Neil
                         // becomes 'O''Neil'.
-                        dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
+                        dv.RowFilter = "LoggedUser='" + selectedUser.Replace("'", "''") + "'";
                         grdList.ItemsSource = dv;
                         lblMsg.Content = dv.Count.ToString() + " record(s) found";
                     }

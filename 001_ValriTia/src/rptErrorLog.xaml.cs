@@ -29,8 +29,8 @@ namespace ValriTia
         /// Holds every user's database error rows of the first load's days, and the in-memory
         /// user filter works only on these rows.
         /// </summary>
-        DataTable tblAuditList = new DataTable();
-        string selectedDistb = "";
+        DataTable tblErrorList = new DataTable();
+        string selectedUser = "";
 
         #endregion
         public rptErrorLog()
@@ -61,19 +61,19 @@ namespace ValriTia
                 if (tblAppUsers.Rows.Count > 0)
                 {
                     tblAppUsers.Rows.InsertAt(dr, 0);
-                    cmbDist.ItemsSource = tblAppUsers.DefaultView;
-                    cmbDist.SelectedValuePath = "Username";
-                    cmbDist.DisplayMemberPath = "Username";
+                    cmbUser.ItemsSource = tblAppUsers.DefaultView;
+                    cmbUser.SelectedValuePath = "Username";
+                    cmbUser.DisplayMemberPath = "Username";
                     // Setting index 0 fires SelectionChanged before the load below; that run sees
                     // the empty initial table, and the next lines overwrite its message.
-                    cmbDist.SelectedIndex = 0;
+                    cmbUser.SelectedIndex = 0;
                 }
 
-                tblAuditList = objDB.getErrorLogByUser("ALL", defDaysLimit);
-                if (tblAuditList.Rows.Count > 0)
+                tblErrorList = objDB.getErrorLogByUser("ALL", defDaysLimit);
+                if (tblErrorList.Rows.Count > 0)
                 {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
-                    lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                    grdList.ItemsSource = tblErrorList.DefaultView;
+                    lblMsg.Content = tblErrorList.Rows.Count.ToString() + " record(s) found";
                 }
                 else
                 {
@@ -98,18 +98,18 @@ namespace ValriTia
         {
             if (!char.IsDigit(e.Text[0]))
             {
-                // Mark event as handled, which will disclude this input from the Textbox
+                // Mark event as handled, which will exclude this input from the Textbox
                 e.Handled = true;
             }
         }
 
         /// <summary>
         /// Example: with the box at "7" and user "ALL", seven days are fetched again for everyone
-        /// into a table of their own, and tblAuditList keeps every user's rows of 90 days; with
+        /// into a table of their own, and tblErrorList keeps every user's rows of 90 days; with
         /// the box at "90" and a named user, those rows are filtered. Text above 32767 makes
         /// Convert.ToInt16 throw OverflowException, shown in the label.
         /// </summary>
-        private void cmbDist_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cmbUser_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
@@ -117,8 +117,8 @@ namespace ValriTia
                 if (txtDays.Text.Length > 0 && Convert.ToInt16(txtDays.Text.Trim()) != defDaysLimit)
                 {
                     int days = Convert.ToInt16(txtDays.Text);
-                    selectedDistb = cmbDist.SelectedValue.ToString();
-                    DataTable tblDays = objDB.getErrorLogByUser(selectedDistb, days);
+                    selectedUser = cmbUser.SelectedValue.ToString();
+                    DataTable tblDays = objDB.getErrorLogByUser(selectedUser, days);
                     grdList.ItemsSource = tblDays.DefaultView;
                     if (tblDays.Rows.Count > 0)
                     {
@@ -132,25 +132,25 @@ namespace ValriTia
                 }
 
                 //get selected records
-                if (tblAuditList.Rows.Count > 0)
+                if (tblErrorList.Rows.Count > 0)
                 {
-                    selectedDistb = cmbDist.SelectedValue.ToString();
-                    if (selectedDistb != "ALL")
+                    selectedUser = cmbUser.SelectedValue.ToString();
+                    if (selectedUser != "ALL")
                     {
-                        DataView dv = new DataView(tblAuditList);
-                        dv.RowFilter = "LoggedUser='" + selectedDistb.Replace("'", "''") + "'";
+                        DataView dv = new DataView(tblErrorList);
+                        dv.RowFilter = "LoggedUser='" + selectedUser.Replace("'", "''") + "'";
                         grdList.ItemsSource = dv;
                         lblMsg.Content = dv.Count.ToString() + " record(s) found";
                     }
                     else
                     {
-                        grdList.ItemsSource = tblAuditList.DefaultView;
-                        lblMsg.Content = tblAuditList.Rows.Count.ToString() + " record(s) found";
+                        grdList.ItemsSource = tblErrorList.DefaultView;
+                        lblMsg.Content = tblErrorList.Rows.Count.ToString() + " record(s) found";
                     }
                 }
                 else
                 {
-                    grdList.ItemsSource = tblAuditList.DefaultView;
+                    grdList.ItemsSource = tblErrorList.DefaultView;
                     lblMsg.Content = "No record(s) found";
                 }
             }

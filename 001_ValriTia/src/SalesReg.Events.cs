@@ -67,8 +67,6 @@ namespace ValriTia
                 // instance.
                 string PathDB = System.Windows.Application.Current.Properties["SqlitePath"].ToString();
                 string DBconn = System.Windows.Application.Current.Properties["DbConnStr"].ToString();
-                // Same value as the field of the same name, read again for use inside this method.
-                string LogonUser = System.Windows.Application.Current.Properties["LoggedUser"].ToString();
 
                 // An empty or missing BILLCURR property leaves lblCurr blank; a value such as INR
                 // shows as '*** All figures in INR ***'.
@@ -469,7 +467,7 @@ namespace ValriTia
         {
             try
             {
-                decimal amountAftDisc = 0, amount = 0, rate = 0, discPer = 0, SGST = 0, CGST = 0, taxAmt = 0, totalRate = 0;
+                decimal amountAftDisc = 0, amount = 0, rate = 0, discPer = 0, SGST = 0, CGST = 0, taxAmt = 0, totalTaxAmt = 0;
                 int qty = 0;
                 // The update branch needs an existing last row to overwrite, so an empty table
                 // always takes the append branch whatever Update says.
@@ -497,8 +495,8 @@ namespace ValriTia
                     listInfo["TaxAmt"] = taxAmt;
                     // TotalTax for an appended line is per-unit tax times quantity; the
                     // placeholder arrays pass 0 tax, so blank lines start at 0.
-                    totalRate = (taxAmt) * Convert.ToInt32(rowDetails[4]);
-                    listInfo["TotalTax"] = totalRate;
+                    totalTaxAmt = (taxAmt) * Convert.ToInt32(rowDetails[4]);
+                    listInfo["TotalTax"] = totalTaxAmt;
                     listInfo["Packing"] = rowDetails[16];
                     // The last array slot becomes the line number shown on the delete button.
                     listInfo["PKID"] = Convert.ToInt16(rowDetails[17]);
@@ -522,10 +520,10 @@ namespace ValriTia
                     discPer = Convert.ToDecimal(rowDetails[6]);
                     SGST = Convert.ToDecimal(rowDetails[10]);
                     CGST = Convert.ToDecimal(rowDetails[11]);
-                    decimal totalTax = SGST + CGST;
+                    decimal totalGstP = SGST + CGST;
                     // Tax per unit is the whole-number rate times the combined GST percentage,
                     // rounded again to a whole number.
-                    taxAmt = Math.Round(rate * totalTax / 100);
+                    taxAmt = Math.Round(rate * totalGstP / 100);
                     if (discPer > 0)
                     {
                         decimal discAmt = Math.Round(rate * discPer / 100);
@@ -545,7 +543,7 @@ namespace ValriTia
                     }
                     if (qty > 0 && taxAmt > 0)
                     {
-                        totalRate = Math.Round(qty * taxAmt);
+                        totalTaxAmt = Math.Round(qty * taxAmt);
                     }
                     BillingInfo.Rows[toUpdate]["Product"] = rowDetails[0];
                     BillingInfo.Rows[toUpdate]["BatchNo"] = rowDetails[1];
@@ -563,7 +561,7 @@ namespace ValriTia
                     BillingInfo.Rows[toUpdate]["StateGST"] = SGST;
                     BillingInfo.Rows[toUpdate]["CenterGST"] = CGST;
                     BillingInfo.Rows[toUpdate]["TaxAmt"] = taxAmt;
-                    BillingInfo.Rows[toUpdate]["TotalTax"] = totalRate;
+                    BillingInfo.Rows[toUpdate]["TotalTax"] = totalTaxAmt;
                     BillingInfo.Rows[toUpdate]["Packing"] = rowDetails[14];
                 }
                 // Marks the line as unchanged, so later AcceptChanges calls and the DataView treat
@@ -767,7 +765,7 @@ namespace ValriTia
             {
                 if (e.Key == System.Windows.Input.Key.Tab || e.Key == System.Windows.Input.Key.Enter)
                 {
-                    if (txtcustName.Text.Trim().Trim().Length == 0)
+                    if (txtcustName.Text.Trim().Length == 0)
                     {
                         btnPatient.IsEnabled = false;
                     }
@@ -1149,7 +1147,7 @@ namespace ValriTia
                     decimal amount = Convert.ToDecimal(BillingInfoRow[8].ToString());
                     decimal StateGST = Convert.ToDecimal(BillingInfoRow[10].ToString());
                     decimal CenterGST = Convert.ToDecimal(BillingInfoRow[11].ToString());
-                    decimal TotalGST = Convert.ToDecimal(BillingInfoRow[14].ToString());
+                    decimal TaxAmt = Convert.ToDecimal(BillingInfoRow[14].ToString());
                     decimal total = Convert.ToDecimal(BillingInfoRow[15].ToString());
                     decimal discAmt = 0;
                     string txtCurCell = ((TextBox)e.EditingElement).Text;
@@ -1192,7 +1190,7 @@ namespace ValriTia
                                     // tax times quantity, e.g. 45 times 2 gives 90.
                                     amount = amountAftDisc * qty;
                                     BillingInfoRow[8] = amount;
-                                    total = qty * TotalGST;
+                                    total = qty * TaxAmt;
                                     BillingInfoRow[15] = total;
                                 }
                             }
@@ -1210,17 +1208,17 @@ namespace ValriTia
                                 {
                                     BillingInfoRow[6] = discPer;
                                     discAmt = rate * discPer / 100;
-                                    // Here TotalGST holds the per-unit tax amount from column 14,
-                                    // not a percentage, so net rate is rate plus that tax less the
+                                    // TaxAmt holds the per-unit tax amount from column 14, so net
+                                    // rate is rate plus that tax less the
                                     // discount; e.g. rate 50, tax 6 and 10% discount give 51.
-                                    amountAftDisc = rate + TotalGST - discAmt;
+                                    amountAftDisc = rate + TaxAmt - discAmt;
                                     BillingInfoRow[7] = amountAftDisc;
                                 }
                                 else
                                 {
                                     // A zero discount resets net rate to rate plus per-unit tax
                                     // and recomputes the amount at the current quantity.
-                                    amountAftDisc = rate + TotalGST;
+                                    amountAftDisc = rate + TaxAmt;
                                     BillingInfoRow[7] = amountAftDisc;
                                     amount = amountAftDisc * qty;
                                     BillingInfoRow[8] = amount;
@@ -1266,8 +1264,8 @@ namespace ValriTia
                         // Example: rate 50 with S 6% and C 6% gives tax 6 per unit; a 10% discount
                         // takes off 5, so net rate is 51, and quantity 2 gives Amt 102 and
                         // TotalTax 12. No rounding is applied here, unlike in fillProductDetails.
-                        decimal TotalTax = StateGST + CenterGST;
-                        if (TotalTax > 0)
+                        decimal TotalGstP = StateGST + CenterGST;
+                        if (TotalGstP > 0)
                         {
                             // The discount is taken again from the current percentage, so a Qty or
                             // GST edit keeps it applied.
@@ -1278,15 +1276,15 @@ namespace ValriTia
                             }
                             // Per-unit tax is recomputed from the rate and the combined GST
                             // percentage and stored in column 14 for later edits.
-                            TotalGST = rate * TotalTax / 100;
-                            amountAftDisc = rate + TotalGST - discAmt;
+                            TaxAmt = rate * TotalGstP / 100;
+                            amountAftDisc = rate + TaxAmt - discAmt;
                             BillingInfoRow[7] = amountAftDisc;
-                            BillingInfoRow[14] = TotalGST;
+                            BillingInfoRow[14] = TaxAmt;
                             if (qty > 0)
                             {
                                 amount = amountAftDisc * qty;
                                 BillingInfoRow[8] = amount;
-                                total = qty * TotalGST;
+                                total = qty * TaxAmt;
                                 BillingInfoRow[15] = total;
                             }
                         }
@@ -1530,7 +1528,7 @@ namespace ValriTia
 
                     // The tax sent with the invoice is the TotalTax sum; IsDataValid has already
                     // required at least one batched line.
-                    decimal technoTaxAmt = Convert.ToDecimal(sumObj2.ToString().Trim());
+                    decimal totalTaxAmt = Convert.ToDecimal(sumObj2.ToString().Trim());
 
                     // Log text records bill number, total quantity and net amount as shown on the
                     // labels at this moment.
@@ -1559,7 +1557,7 @@ namespace ValriTia
                     // Sends the net amount from lblTotalAmt, which includes any txtDiscAdj
                     // adjustment, together with the whole BillingInfo table, blank lines included.
                     bool retStatus = objDB.CreateInvoice(lblInv.Content.ToString().Trim(), CustID, DoctorID,
-                        lblTotalQty.Content.ToString().Trim(), technoTaxAmt, Convert.ToDecimal(lblTotalAmt.Content.ToString().Trim()),
+                        lblTotalQty.Content.ToString().Trim(), totalTaxAmt, Convert.ToDecimal(lblTotalAmt.Content.ToString().Trim()),
                         cmbTranType.SelectedValue.ToString().Trim(), cmbPaymentType.SelectedValue.ToString().Trim(), LogonUser, "Invoice Header", LogMsg, BillingInfo);
                     if (retStatus)
                     {
@@ -2155,9 +2153,8 @@ namespace ValriTia
 
                     if (CustID != "0" && CustID.Length > 0)
                     {
-                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
                         // saveInvoice has already added this bill's points to the stored balance.
-                        int PointsInHand = CustPoints;
+                        int PointsInHand = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
 
                         MigraDoc.DocumentObjectModel.Tables.Row itemrowR = itemtable.AddRow();
                         itemrowR.Cells[0].AddParagraph("Points earned in this bill : " + PointsToAdd.ToString());
@@ -2290,8 +2287,7 @@ namespace ValriTia
 
                     if (CustID != "0" && CustID.Length > 0)
                     {
-                        int CustPoints = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
-                        int PointsInHand = CustPoints;
+                        int PointsInHand = objDB.getCustRewardPoints(Convert.ToInt32(CustID));
 
                         MigraDoc.DocumentObjectModel.Tables.Row itemrowR = itemtable.AddRow();
                         itemrowR.Cells[0].AddParagraph("Points earned in this bill : " + PointsToAdd.ToString());
@@ -2412,15 +2408,15 @@ namespace ValriTia
                 addMedDetailsTable(document, "3.5cm");
                 addFooterInfo(document, "12cm");
 
-                MigraDoc.DocumentObjectModel.Shapes.TextFrame tfCight1 = section.AddTextFrame();
-                tfCight1.Height = "1.0cm";
-                tfCight1.Width = "18.0cm";
-                tfCight1.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Center;
-                tfCight1.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Page;
-                tfCight1.MarginTop = "13cm";
-                MigraDoc.DocumentObjectModel.Paragraph pCight1 = tfCight1.AddParagraph();
-                pCight1.AddText("......................................................................................................");
-                pCight1.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
+                MigraDoc.DocumentObjectModel.Shapes.TextFrame tfSeparator = section.AddTextFrame();
+                tfSeparator.Height = "1.0cm";
+                tfSeparator.Width = "18.0cm";
+                tfSeparator.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Center;
+                tfSeparator.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Page;
+                tfSeparator.MarginTop = "13cm";
+                MigraDoc.DocumentObjectModel.Paragraph pSeparator = tfSeparator.AddParagraph();
+                pSeparator.AddText("......................................................................................................");
+                pSeparator.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
                 MigraDoc.DocumentObjectModel.Shapes.TextFrame tfName = section.AddTextFrame();
                 tfName.Height = "1.0cm";

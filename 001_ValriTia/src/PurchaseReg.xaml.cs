@@ -619,11 +619,11 @@ namespace ValriTia
             {
                 if (txtCGst.Text.Trim().Length > 0)
                 {
-                    CGp = Convert.ToDecimal(txtCGst.Text.Trim()); ;
+                    CGp = Convert.ToDecimal(txtCGst.Text.Trim());
                 }
                 if (txtSGst.Text.Trim().Length > 0)
                 {
-                    SGp = Convert.ToDecimal(txtSGst.Text.Trim()); ;
+                    SGp = Convert.ToDecimal(txtSGst.Text.Trim());
                 }
 
                 if (txtQty.Text.Trim().Length > 0)

@@ -118,20 +118,18 @@ namespace ValriTia
                 BkupType ="T";
                 Note = "Full";
 
-
-                string dbkupPath = dbfilpath;
                 // The stored folder may have been removed since it was picked, so it is recreated;
                 // CreateDirectory also builds any missing parent folders.
-                if (!Directory.Exists(dbkupPath))
+                if (!Directory.Exists(dbfilpath))
                 {
 
-                    Directory.CreateDirectory(dbkupPath);
+                    Directory.CreateDirectory(dbfilpath);
                 }
                 // The file path is the folder, a backslash and the name; e.g. a folder D:\Bk gives
                 // D:\Bk\ followed by the file name.
-                string bkpath = dbkupPath + @"\" + BkupFileName;
+                string bkpath = dbfilpath + @"\" + BkupFileName;
                 //perform backup
-                if (Directory.Exists(dbkupPath))
+                if (Directory.Exists(dbfilpath))
                 {
                     // The audit entry is written only after CreateDBbackup reports success. A
                     // backup that fails therefore leaves no history row, goes to the error log
@@ -139,7 +137,7 @@ namespace ValriTia
                     if (this.objDB.CreateDBbackup(bkpath, BkupType))
                     {
                         //record to audit log....include the local folder in the description
-                        this.objDB.LogAuditTrail("Backup", BkupFileName + " - "+ Note + " backup created and copied to " + dbkupPath, LogonUser);
+                        this.objDB.LogAuditTrail("Backup", BkupFileName + " - "+ Note + " backup created and copied to " + dbfilpath, LogonUser);
 
                         //Show result message
                         System.Windows.MessageBox.Show("Data backup is successful. Please check below file for details:\n\n" + bkpath, "Backup Successful",

@@ -205,7 +205,7 @@ namespace ValriTia
                     {
                         txtDues.Text = "0";
                     }
-                    txtEmail.Text = drSelected["Email"].ToString().Trim(); ;
+                    txtEmail.Text = drSelected["Email"].ToString().Trim();
                     txtComp.Text = drSelected["Company"].ToString().Trim();
                 }
             }

@@ -238,7 +238,6 @@ namespace ValriTia
             // The "Table" style inherits from Normal and is applied to the claim table by name.
             // Its font ends up as Times New Roman at 9pt.
             MigraDoc.DocumentObjectModel.Style style = document.Styles.AddStyle("Table", "Normal");
-            style.Font.Name = "Verdana";
             style.Font.Name = "Times New Roman";
             style.Font.Size = 9;
             
@@ -347,7 +346,7 @@ namespace ValriTia
 
                 // Create the table
                 Table table = section.AddTable();
-                // Assing a style to the table
+                // Assign a style to the table
 
                 table.Style = "Table";
 

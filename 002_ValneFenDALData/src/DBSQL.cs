@@ -1181,7 +1181,7 @@ namespace ValneFen.DAL.Data
 
         public int getCustRewardPoints(int CustomerID)
         {
-            int RedeemPoints = 0;
+            int RewardPoints = 0;
             try
             {
                 this.mstConn.ConnectionString = connSQL;
@@ -1196,7 +1196,7 @@ namespace ValneFen.DAL.Data
                 object retVal = this.mstCmd.ExecuteScalar();
                 if (retVal != null)
                 {
-                    RedeemPoints = Convert.ToInt32(retVal);
+                    RewardPoints = Convert.ToInt32(retVal);
                 }
             }
             catch (Exception ex)
@@ -1213,7 +1213,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Parameters.Clear();
             }
 
-            return RedeemPoints;
+            return RewardPoints;
         }
 
         public string getTodayFromSQL()
@@ -1294,7 +1294,7 @@ namespace ValneFen.DAL.Data
 
         public string getInvoicePaperType()
         {
-            string retVal1 = "";
+            string paperType = "";
             try
             {
                 this.mstConn.ConnectionString = connSQL;
@@ -1309,7 +1309,7 @@ namespace ValneFen.DAL.Data
                 object retVal = this.mstCmd.ExecuteScalar();
                 if (retVal != null)
                 {
-                    retVal1 = retVal.ToString().Trim();
+                    paperType = retVal.ToString().Trim();
                 }
             }
             catch (Exception ex)
@@ -1326,7 +1326,7 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Parameters.Clear();
             }
 
-            return retVal1;
+            return paperType;
         }
 
         public bool UpdateDoctor(string DocName, string Hospital, string DocID)
@@ -2180,7 +2180,7 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public int addDistributor(string Sname, string Phone, string Semail, string Scompany, string WhatsAppNo)
+        public int addDistributor(string DName, string Phone, string DEmail, string DCompany, string WhatsAppNo)
         {
             int returnVal = 0;
             try
@@ -2196,10 +2196,10 @@ namespace ValneFen.DAL.Data
                     this.mstCmd.Connection = this.mstConn;
                     this.mstCmd.CommandType = CommandType.Text;
                     this.mstCmd.CommandText = "INSERT into mst_distributers (dName,dPhone, dEmail, dCompany, WhatsApp) VALUES (upper(@dName), @dPhone, lower(@dEmail),@dCompany, @whApp);";
-                    this.mstCmd.Parameters.AddWithValue("@dName", Sname.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@dName", DName.Trim());
                     this.mstCmd.Parameters.AddWithValue("@dPhone", Phone.Trim());
-                    this.mstCmd.Parameters.AddWithValue("@dEmail", Semail.Trim());
-                    this.mstCmd.Parameters.AddWithValue("@dCompany", Scompany.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@dEmail", DEmail.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@dCompany", DCompany.Trim());
                     this.mstCmd.Parameters.AddWithValue("@whApp", WhatsAppNo.Trim());
                     if (this.mstCmd.ExecuteNonQuery() > 0)
                     {
@@ -2228,12 +2228,12 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public int addCharity(string Sname, string Phone, string Semail, string RegistNo, string chAddress, string ContactPerson)
+        public int addCharity(string chName, string Phone, string chEmail, string RegistNo, string chAddress, string ContactPerson)
         {
             int returnVal = 0;
             try
             {
-                this.mstCmd.Parameters.AddWithValue("@Name", Sname.Trim().ToUpper());
+                this.mstCmd.Parameters.AddWithValue("@Name", chName.Trim().ToUpper());
                 if (getValue("SELECT PKID FROM Mst_Charity WHERE upper(Name) = @Name", "addCharity").Length == 0)
                 {
                     this.mstConn.ConnectionString = connSQL;
@@ -2245,9 +2245,9 @@ namespace ValneFen.DAL.Data
                     this.mstCmd.Connection = this.mstConn;
                     this.mstCmd.CommandType = CommandType.Text;
                     this.mstCmd.CommandText = "INSERT into Mst_Charity (Name,Phone, Email,RegistNo,Address, ContactPerson) VALUES (upper(@Name), @Phone, lower(@Email), upper(@RegistNo), @Address, upper(@ContactP));";
-                    this.mstCmd.Parameters.AddWithValue("@Name", Sname.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@Name", chName.Trim());
                     this.mstCmd.Parameters.AddWithValue("@Phone", Phone.Trim());
-                    this.mstCmd.Parameters.AddWithValue("@Email", Semail.Trim());
+                    this.mstCmd.Parameters.AddWithValue("@Email", chEmail.Trim());
                     this.mstCmd.Parameters.AddWithValue("@RegistNo", RegistNo.Trim());
                     this.mstCmd.Parameters.AddWithValue("@Address", chAddress.Trim());
                     this.mstCmd.Parameters.AddWithValue("@ContactP", ContactPerson.Trim());
@@ -2278,7 +2278,7 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public bool updateCharity(string SmID, string Sname, string Phone, string Semail, string RegistNo, string chAddress, string ContactPerson)
+        public bool updateCharity(string chID, string chName, string Phone, string chEmail, string RegistNo, string chAddress, string ContactPerson)
         { 
             bool returnVal = false;
             try
@@ -2292,10 +2292,10 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Connection = this.mstConn;
                 this.mstCmd.CommandType = CommandType.Text;
                 this.mstCmd.CommandText = "update Mst_Charity SET Name = upper(@Name), Phone = @Phone, Email = lower(@Email), RegistNo = upper(@RegistNo), Address = @Address, ContactPerson = upper(@ContactP) WHERE PKID = @dID;";
-                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(SmID.Trim()));
-                this.mstCmd.Parameters.AddWithValue("@Name", Sname.Trim());
+                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(chID.Trim()));
+                this.mstCmd.Parameters.AddWithValue("@Name", chName.Trim());
                 this.mstCmd.Parameters.AddWithValue("@Phone", Phone.Trim());
-                this.mstCmd.Parameters.AddWithValue("@Email", Semail.Trim());
+                this.mstCmd.Parameters.AddWithValue("@Email", chEmail.Trim());
                 this.mstCmd.Parameters.AddWithValue("@RegistNo", RegistNo.Trim());
                 this.mstCmd.Parameters.AddWithValue("@Address", chAddress.Trim());
                 this.mstCmd.Parameters.AddWithValue("@ContactP", ContactPerson.Trim());
@@ -2405,10 +2405,10 @@ namespace ValneFen.DAL.Data
                     {
                         if (dr.RowState != DataRowState.Deleted && dr[0].ToString().Trim().Length > 0)
                         {
-                            string delTransDesc = "Invoice "+ BillNo.Trim()+" added with details: \nProduct: "+dr[0].ToString().Trim()+", Batch: " + dr[1].ToString().Trim() + ", Expiry date: " + dr[2].ToString().Trim() + ", Quantity: " + dr[4].ToString().Trim() + ", Amount: " + dr[8].ToString().Trim();
+                            string detailTransDesc = "Invoice "+ BillNo.Trim()+" added with details: \nProduct: "+dr[0].ToString().Trim()+", Batch: " + dr[1].ToString().Trim() + ", Expiry date: " + dr[2].ToString().Trim() + ", Quantity: " + dr[4].ToString().Trim() + ", Amount: " + dr[8].ToString().Trim();
                             int qty = Convert.ToInt32(dr[4].ToString().Trim());
-                            decimal tx6 = Convert.ToDecimal(dr[14].ToString().Trim()); //tax amt
-                            decimal tt6 = Convert.ToDecimal(dr[15].ToString().Trim()); //total tax
+                            decimal taxAmt = Convert.ToDecimal(dr[14].ToString().Trim());
+                            decimal totalTax = Convert.ToDecimal(dr[15].ToString().Trim());
 
                             this.mstCmd.CommandType = CommandType.Text;
                             this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType, TaxAmt,TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'S',@TaxAmt,@TotalTax);" +
@@ -2427,11 +2427,11 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@StateGST", Convert.ToDecimal(dr[10].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@CenterGST", Convert.ToDecimal(dr[11].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@TransType", "Invoice Detail");
-                            this.mstCmd.Parameters.AddWithValue("@TransDesc", delTransDesc.Trim());
+                            this.mstCmd.Parameters.AddWithValue("@TransDesc", detailTransDesc.Trim());
                             this.mstCmd.Parameters.AddWithValue("@LoginUser", SalesGuy.Trim());
                             this.mstCmd.Parameters.AddWithValue("@BatchPKID", System.Convert.ToInt32(dr[12].ToString().Trim()));
-                            this.mstCmd.Parameters.AddWithValue("@TaxAmt", tx6);
-                            this.mstCmd.Parameters.AddWithValue("@TotalTax", tt6);
+                            this.mstCmd.Parameters.AddWithValue("@TaxAmt", taxAmt);
+                            this.mstCmd.Parameters.AddWithValue("@TotalTax", totalTax);
                             this.mstCmd.ExecuteNonQuery();
                             this.mstCmd.Parameters.Clear();
                         }
@@ -2498,7 +2498,7 @@ namespace ValneFen.DAL.Data
                     {
                         if (dr.RowState != DataRowState.Deleted && dr[0].ToString().Trim().Length > 0)
                         {
-                            string delTransDesc = "Draft " + BillNo.Trim() + " added with details: \nProduct: " + dr[0].ToString().Trim() + ", Batch: " + dr[1].ToString().Trim() + ", Expiry date: " + dr[2].ToString().Trim() + ", Quantity: " + dr[4].ToString().Trim() + ", Amount: " + dr[8].ToString().Trim();
+                            string detailTransDesc = "Draft " + BillNo.Trim() + " added with details: \nProduct: " + dr[0].ToString().Trim() + ", Batch: " + dr[1].ToString().Trim() + ", Expiry date: " + dr[2].ToString().Trim() + ", Quantity: " + dr[4].ToString().Trim() + ", Amount: " + dr[8].ToString().Trim();
                             this.mstCmd.CommandType = CommandType.Text;
                             this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO DraftsDetail (BillNo, Product,BatchNo,ExpiryD,Bill,Qty,Rate,Disc,NetRate,Amt, Status, StateGST, CenterGST,BatchID, H1drug, TaxAmt, TotalTax) values (@BillNo,@Product,@Batch,@ExpiryDt, @Bill, @Qty, @Rate,@Disc,@NetRate,@Amount, @Status, @StateGST, @CenterGST, @BatchPKID, @H1Drug, @TaxAmt, @TotalTax);\t" +
                                 "\r\n\tINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @LoginUser);";
@@ -2516,7 +2516,7 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@StateGST", Convert.ToDecimal(dr[10].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@CenterGST", Convert.ToDecimal(dr[11].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@TransType", "Draft Detail");
-                            this.mstCmd.Parameters.AddWithValue("@TransDesc", delTransDesc.Trim());
+                            this.mstCmd.Parameters.AddWithValue("@TransDesc", detailTransDesc.Trim());
                             this.mstCmd.Parameters.AddWithValue("@LoginUser", SalesGuy.Trim());
                             this.mstCmd.Parameters.AddWithValue("@BatchPKID", System.Convert.ToInt32(dr[12].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@H1Drug", dr[13].ToString().Trim());
@@ -2586,11 +2586,11 @@ namespace ValneFen.DAL.Data
                 {
                     foreach (DataRow dr in invDetails.Rows)
                     {
-                        int qt1 = System.Convert.ToInt32(dr["QtyReturned"].ToString());
-                        decimal am = Convert.ToDecimal(dr["Amount"].ToString().Trim());
-                        if (qt1 > 0)
+                        int returnQty = System.Convert.ToInt32(dr["QtyReturned"].ToString());
+                        decimal amount = Convert.ToDecimal(dr["Amount"].ToString().Trim());
+                        if (returnQty > 0)
                         {
-                            string delTransDesc = "Invoice Return " + BillNo.Trim() + " added with details: \nProduct: " + dr["Product"].ToString().Trim() + ", Batch: " + dr["Batch"].ToString().Trim() + ", Expiry date: " + dr["Expiry"].ToString().Trim() + ", Quantity: " + qt1.ToString() + ", Amount: " + am.ToString().Trim();
+                            string detailTransDesc = "Invoice Return " + BillNo.Trim() + " added with details: \nProduct: " + dr["Product"].ToString().Trim() + ", Batch: " + dr["Batch"].ToString().Trim() + ", Expiry date: " + dr["Expiry"].ToString().Trim() + ", Quantity: " + returnQty.ToString() + ", Amount: " + amount.ToString().Trim();
                             this.mstCmd.CommandType = CommandType.Text;
                             this.mstCmd.CommandText = "INSERT OR ROLLBACK INTO SalesDetail (BillNo, Product,Batch,Expiry,Bill,Qty,Rate,Disc,NetRate,Amount, StateGST, CenterGST,TransType) values (@BillNo, @Product, @Batch, @ExpiryDt, 0, @Qty, @Rate,@Disc,@NetRate,@Amount, @StateGST, @CenterGST,'R');" +
                                 "\r\nUpdate OR ROLLBACK Mst_BatchMaster set qty = qty + @Qty WHERE BatchNo = @Batch AND PCode IN (select PCode from Mst_ProdMaster where PName = @Product);" +
@@ -2599,15 +2599,15 @@ namespace ValneFen.DAL.Data
                             this.mstCmd.Parameters.AddWithValue("@Product", dr["Product"].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@Batch", dr["Batch"].ToString().Trim());
                             this.mstCmd.Parameters.AddWithValue("@ExpiryDt", DateTime.ParseExact(dr["Expiry"].ToString().Trim(), "dd-MM-yyyy", CultureInfo.InvariantCulture));
-                            this.mstCmd.Parameters.AddWithValue("@Qty", qt1);
+                            this.mstCmd.Parameters.AddWithValue("@Qty", returnQty);
                             this.mstCmd.Parameters.AddWithValue("@Rate", Convert.ToDecimal(dr["Rate"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@Disc", Convert.ToDecimal(dr["Disc"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@NetRate", Convert.ToDecimal(dr["NetRate"].ToString().Trim()));
-                            this.mstCmd.Parameters.AddWithValue("@Amount", Decimal.Negate(am));
+                            this.mstCmd.Parameters.AddWithValue("@Amount", Decimal.Negate(amount));
                             this.mstCmd.Parameters.AddWithValue("@StateGST", Convert.ToDecimal(dr["StateGST"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@CenterGST", Convert.ToDecimal(dr["CenterGST"].ToString().Trim()));
                             this.mstCmd.Parameters.AddWithValue("@TransType", "Invoice Return Detail");
-                            this.mstCmd.Parameters.AddWithValue("@TransDesc", delTransDesc.Trim());
+                            this.mstCmd.Parameters.AddWithValue("@TransDesc", detailTransDesc.Trim());
                             this.mstCmd.Parameters.AddWithValue("@LoginUser", SalesGuy.Trim());
                             this.mstCmd.ExecuteNonQuery();
                             this.mstCmd.Parameters.Clear();
@@ -2721,7 +2721,7 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public bool UpdateDistributor(string SmID, string sName, string Phone, string sEmail, string Company, string WhatsAppNo)
+        public bool UpdateDistributor(string DistID, string DName, string Phone, string DEmail, string Company, string WhatsAppNo)
         {
             bool returnVal = false;
             try
@@ -2735,10 +2735,10 @@ namespace ValneFen.DAL.Data
                 this.mstCmd.Connection = this.mstConn;
                 this.mstCmd.CommandType = CommandType.Text;
                 this.mstCmd.CommandText = "update Mst_Distributers SET dName = upper(@dName), dPhone = @dPhone, dEmail = lower(@dEmail), dCompany = @dCompany, WhatsApp = @whApp WHERE PKID = @dID;";
-                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(SmID.Trim()));
-                this.mstCmd.Parameters.AddWithValue("@dName", sName.Trim());
+                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(DistID.Trim()));
+                this.mstCmd.Parameters.AddWithValue("@dName", DName.Trim());
                 this.mstCmd.Parameters.AddWithValue("@dPhone", Phone.Trim());
-                this.mstCmd.Parameters.AddWithValue("@dEmail", sEmail.Trim());
+                this.mstCmd.Parameters.AddWithValue("@dEmail", DEmail.Trim());
                 this.mstCmd.Parameters.AddWithValue("@dCompany", Company.Trim());
                 this.mstCmd.Parameters.AddWithValue("@whApp", WhatsAppNo.Trim());
                 if (this.mstCmd.ExecuteNonQuery() > 0)
@@ -2888,7 +2888,7 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public bool DeleteDistributor(string smID, string SalesGuy, string TransType, string TransDesc)
+        public bool DeleteDistributor(string DistID, string SalesGuy, string TransType, string TransDesc)
         { 
             bool returnVal = false;
             try
@@ -2905,7 +2905,7 @@ namespace ValneFen.DAL.Data
                     "\r\nDELETE FROM Mst_Distributers WHERE PKID = @dID;" +
                     "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @SalesGuy);"+
                     "\r\nCOMMIT;";
-                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(smID.Trim()));
+                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(DistID.Trim()));
                 this.mstCmd.Parameters.AddWithValue("@SalesGuy", SalesGuy.Trim());
                 this.mstCmd.Parameters.AddWithValue("@TransType", TransType.Trim());
                 this.mstCmd.Parameters.AddWithValue("@TransDesc", TransDesc.Trim());
@@ -2930,7 +2930,7 @@ namespace ValneFen.DAL.Data
             return returnVal;
         }
 
-        public bool DeleteCharity(string smID, string SalesGuy, string TransType, string TransDesc)
+        public bool DeleteCharity(string chID, string SalesGuy, string TransType, string TransDesc)
         {
             bool returnVal = false;
             try
@@ -2947,7 +2947,7 @@ namespace ValneFen.DAL.Data
                     "\r\nDELETE FROM Mst_Charity WHERE PKID = @dID;" +
                     "\r\nINSERT OR ROLLBACK INTO TransHist (TransType, TransDesc, LoggedUser) VALUES (@TransType, @TransDesc, @SalesGuy);" +
                     "\r\nCOMMIT;";
-                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(smID.Trim()));
+                this.mstCmd.Parameters.AddWithValue("@dID", System.Convert.ToInt32(chID.Trim()));
                 this.mstCmd.Parameters.AddWithValue("@SalesGuy", SalesGuy.Trim());
                 this.mstCmd.Parameters.AddWithValue("@TransType", TransType.Trim());
                 this.mstCmd.Parameters.AddWithValue("@TransDesc", TransDesc.Trim());
@@ -3092,12 +3092,11 @@ namespace ValneFen.DAL.Data
         public bool CreateDBbackup(string backupFilePath, string backupFull)
         {
             bool retVal = false;
-            String main = backupFilePath;
             try
             {
                 this.mstConn.ConnectionString = connSQL;
                 using (SqliteConnection srcCon = this.mstConn)
-                using (SqliteConnection destination = new SqliteConnection("Data Source=" + main + ";"))
+                using (SqliteConnection destination = new SqliteConnection("Data Source=" + backupFilePath + ";"))
                 {
                     srcCon.Open();
                     destination.Open();
